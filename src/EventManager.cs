@@ -1,0 +1,41 @@
+/*
+ * A shared named-event table that maps each type string to one handler.
+ */
+using UnityEngine;
+using System.Collections.Generic;
+
+public class EventManager
+{
+   static public EventManager Single = new EventManager();
+
+    Dictionary<string, EventHandler> dict = new Dictionary<string, EventHandler>();
+
+    public void addEvent(string type, EventHandler eventHs = null)
+    {
+        // Only the first registration for a type is kept; later calls for that type are ignored,
+        // and removal drops the whole entry.
+        if (!dict.ContainsKey(type))
+        {
+            EventHandler handler = null;
+            handler += eventHs;
+
+            dict[type] = handler;
+        }
+    }
+
+    public void removeEvent(string type)
+    {
+        if (dict.ContainsKey(type))
+        {            
+            dict.Remove(type);
+        }
+    }
+
+    public void dispatcherEvent(string type, object obj = null)
+    {
+        if (dict.ContainsKey(type))
+        {
+            dict[type](obj);
+        }
+    }
+}

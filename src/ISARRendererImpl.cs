@@ -1,0 +1,28 @@
+using UnityEngine;
+
+class ISARRendererImpl : ISARRenderer
+{
+    public ISARRendererImpl()
+    {
+    }
+
+    public override CameraTextureInfo GetVideoTextureInfo()
+    {
+        var Size = new ISARRenderer.CameraTextureInfo()
+        {
+            imageSize = new ISARRenderer.Vec2I(640, 480),
+            textureSize = new ISARRenderer.Vec2I(1024, 512)
+        };
+        return Size;
+    }
+
+    public override bool SetCameraBackgroundTexture(Texture2D Texture, int nativeTextureID)
+    {
+        return true;
+    }
+
+    public override void Pause(bool pause)
+    {
+    }
+
+}

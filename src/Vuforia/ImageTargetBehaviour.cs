@@ -1,0 +1,9 @@
+namespace Vuforia
+{
+    /// <summary>
+    /// A custom handler that implements the ImageTarget functionality.
+    /// </summary>
+    public class ImageTargetBehaviour : ImageTargetAbstractBehaviour
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Vuforia
+{
+    /// <summary>
+    /// A custom handler that implements the Marker functionality.
+    /// </summary>
+    public class MarkerBehaviour : MarkerAbstractBehaviour
+    {
+    }
+}

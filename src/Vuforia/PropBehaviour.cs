@@ -1,0 +1,9 @@
+namespace Vuforia
+{
+    /// <summary>
+    /// A custom handler that implements the Prop functionality.
+    /// </summary>
+    public class PropBehaviour : PropAbstractBehaviour
+    {
+    }
+}
