@@ -14,12 +14,15 @@ public delegate void CallbackTouchEvent();
 public delegate void CallbackTouchEvent<GameObject>(GameObject arg1);
 public delegate void CallbackTouchEvent<GameObject, U>(GameObject arg1, U arg2);
 public delegate void CallbackTouchEvent<GameObject, U, V>(GameObject arg1, U arg2, V arg3);
+//red-packet game event callback (EventManager)
+public delegate void EventHandler(object obj);
 
 public enum ARPlayMode
 {
     MODE_COMMON,
     MODE_CACHE,
     MODE_DEPEND_ON,
+    MODE_XML,
 }
 public enum TouchModel
 {
@@ -31,6 +34,26 @@ public enum ThemeARModel
 {
    AR_MODE_FROM_SEARCH = 0x00,         //from search
    AR_MODE_FROM_OTHER = 0x01           //from other
+}
+
+/// <summary>
+/// Theme life-cycle states in order (compared with &lt; and &gt;); the int goes to the app.
+/// </summary>
+public enum ARThemeStatus
+{
+    STATUS_UNINIT = 0,
+    STATUS_CAMERA,
+    STATUS_SEARCH,
+    STATUS_INIT,
+    STATUS_WAITTING_INFOMATION,
+    STATUS_LOAD_INFOMATION,
+    STATUS_LOAD_FINISHED,
+}
+public enum ThemeMode
+{
+    AR_MODE,                //tracked AR theme
+    UnAR_MODE,              //non-AR theme, the camera turns round it
+    FOUREIGHT_PANORAMIC,    //panoramic
 }
 
 /// <summary>
@@ -91,6 +114,50 @@ public enum MusicType
 }
 
 /// <summary>
+/// Media kind of a widget, cast from the JSON media_type int. PICTURE becomes IMAGE on load.
+/// </summary>
+public enum Widget_Type
+{
+    PICTURE,
+    IMAGE,
+    GIFIMAGE,
+    REDPACKET,
+    MODEL,
+    VIDEO,
+    MUSIC,
+    CUSTOM,
+    CUSTOM_SHAPE,
+    TEXTCONTROL,
+    SEQUENCE,
+    LIGHT,
+    PARTICLE,
+}
+
+/// <summary>
+/// The order matters: READY, PLAYING and PAUSED are &gt;= ERROR; STOP is the default.
+/// </summary>
+public enum MusicPlayStatus
+{
+    STOP,
+    ERROR,
+    READY,
+    PLAYING,
+    PAUSED,
+}
+
+public enum ImageLoopType
+{
+    ACTION = 0,     //once through
+    LOOP = 1,       //loop
+    PINGPONG = 2,   //ping-pong
+}
+
+public enum AnimationDirection
+{
+    NONE = 0,
+}
+
+/// <summary>
 /// This enum has no access modifier, so it is internal and cannot be used outside this assembly.
 /// </summary>
 enum TouchStatus {
@@ -125,6 +192,10 @@ public enum TrackMode
     FIX = 0,        //0    固定模式，一直在屏幕上面不消失
     SLAM = 1,       //1    即时定位模式
     IMAGE = 2,      //2    目标跟随模式
+    ALL,
+    MarkerLess,
+    NULL,
+    CLOUD_ID,
 }
 
 public enum TrackingStatus

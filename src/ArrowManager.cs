@@ -11,7 +11,7 @@ public class ArrowManager : MonoBehaviour {
 	private Vector2 vPicSize = new Vector2(0, 0);
 
 	void Update () {
-		if (MyISARUnity.isSupportRemindArrowOutsideCameraField&&ISARThemeDerivedManager.Instance!=null&&ISARThemeDerivedManager.Instance.isChangeWithTrackingStatus==false&&MyISARUnity.trackingStatus==TRACKING_STATUS.NORMAL) {
+		if (MyISARUnity.isSupportRemindArrowOutsideCameraField&&ISARThemeDerivedManager.Instance!=null&&ISARThemeDerivedManager.Instance.isChangeWithTrackingStatus==false&&MyISARUnity.trackingStatus==TrackingStatus.TRACKING) {
 			CheckIsInView();
 		}else{
 			if(arrowGo!=null && arrowGo.activeSelf){
@@ -102,10 +102,11 @@ public class ArrowManager : MonoBehaviour {
 							Vector3 tempScale = new Vector3(1,1,1);
 							return CheckPosition(temp,boundsSize,tempScale);
 						}else{
-							return false;
+							continue;
 						}
 					}
 				}
+				return false;
 			}else if(go.transform.GetComponentsInChildren<MeshFilter>()!=null){
 				for(int j=0;j<go.transform.GetComponentsInChildren<MeshFilter>().Length;j++){
 					if(go.transform.GetComponentsInChildren<MeshFilter>()[j]!=null&&go.transform.GetComponentsInChildren<MeshFilter>()[j].mesh!=null){

@@ -17,17 +17,17 @@ public class BlurControlBehaviour : MonoBehaviour {
 		// null, removes it.
 		if (enable == "true")
 		{
-			Object temp =  gameObject.GetComponent("Blur");
+			Object temp =  gameObject.GetComponent<Blur>();
 			
 			// Checking first means repeated enable calls never add a second copy.
 			if (temp == null)
 			{
-				gameObject.AddComponent("Blur");
+				gameObject.AddComponent<Blur>();
 			}
 		}
 		else
 		{
-			  Object blur = gameObject.GetComponent("Blur");
+			  Object blur = gameObject.GetComponent<Blur>();
 		
 		 		if(blur)
 		 	{
@@ -43,19 +43,19 @@ public class BlurControlBehaviour : MonoBehaviour {
 	{
 		if (enable == "true")
 		{
-			Object temp =  gameObject.GetComponent("FuPianBehaviour");
+			Object temp =  gameObject.GetComponent<FuPianBehaviour>();
 			
 			if (temp == null)
 			{
 				Debug.Log("SetFuPianScriptEnable true");
-				gameObject.AddComponent("FuPianBehaviour");
+				gameObject.AddComponent<FuPianBehaviour>();
 			}
 		}
 		else
 		{
 			  // Destroy takes effect at the end of the frame, so the effect still renders this
 			  // frame.
-			  Object fuPian = gameObject.GetComponent("FuPianBehaviour");
+			  Object fuPian = gameObject.GetComponent<FuPianBehaviour>();
 		
 		 		if(fuPian)
 		 	{

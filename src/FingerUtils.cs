@@ -914,7 +914,7 @@ public class FingerUtils : MonoBehaviour
             }
             else
             {
-                go.transform.parent.Rotate(0, deltaPos.x, 0, Space.Self);
+                go.transform.Rotate(0, deltaPos.x, 0, Space.Self);
             }
         }
         else
@@ -925,7 +925,7 @@ public class FingerUtils : MonoBehaviour
             }
             else
             {
-                go.transform.parent.Rotate(0, deltaPos.x, 0, Space.Self);
+                go.transform.Rotate(0, deltaPos.x, 0, Space.Self);
             }
         }
         statusTouch = TouchStatus.Rotate;

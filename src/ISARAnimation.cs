@@ -104,7 +104,7 @@ public class ISARAnimation
 
     private static void PathTo(WidgetGroupAnimation groupAnimation, WidgetBaseAnimation baseAnimation)
     {
-        Vector3[] path = baseAnimation.oPaths;
+        Vector3[] path = baseAnimation.oPaths != null ? (Vector3[])baseAnimation.oPaths.Clone() : null;
         
         for (int i = 0; path != null && i < path.Length; i++)
         {

@@ -215,7 +215,7 @@ public abstract class ISARBehaviour : MonoBehaviour
         {
             ISARWrapper.Instance.ISARUpdateCameraPose(ref poseD);
 
-            	var status = poseD.status == 0 ? TrackingStatus.TRACKING : TrackingStatus.INIT;
+            	var status = poseD.status == 0 ? TrackingStatus.TRACKING : TrackingStatus.LOST;
             	if (MyISARUnity.trackingStatus != status || MyISARUnity.bStartARFirstUpdateTrackStatus)
             	{
             	    MyISARUnity.bStartARFirstUpdateTrackStatus = false;
@@ -238,7 +238,7 @@ public abstract class ISARBehaviour : MonoBehaviour
         {
             if (MyISARUnity.trackMode == TrackMode.ALL)
             {
-                if (MyISARUnity.trackingStatus == TrackingStatus.INIT)
+                if (MyISARUnity.trackingStatus == TrackingStatus.LOST)
                 {
                     if (Time.time - MyISARUnity.fBeginTimeStartAR > MyISARUnity.fDelayTimeStartAR)
                     {
@@ -266,7 +266,7 @@ public abstract class ISARBehaviour : MonoBehaviour
             
         }
 
-        if (MyISARUnity.trackingStatus == TrackingStatus.INIT && mFreeMode && MyISARUnity.themeARModelFrom == ThemeARModel.AR_MODE_FROM_OTHER && this.isSupportFreeMode)
+        if (MyISARUnity.trackingStatus == TrackingStatus.LOST && mFreeMode && MyISARUnity.themeARModelFrom == ThemeARModel.AR_MODE_FROM_OTHER && this.isSupportFreeMode)
         {
             if (gyro == null || !Input.gyro.enabled)
             {

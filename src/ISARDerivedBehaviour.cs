@@ -1,4 +1,3 @@
-using Debuger;
 using UnityEngine;
 using System;
 using System.Collections;
@@ -58,7 +57,7 @@ public class ISARDerivedBehaviour : ISARBehaviour
     /// </summary>
     public override void ARThemeChanged(string themeName, Vector2 size)
     {
-        if (MyISARUnity.arplayMode == ARPlayMode.MODE_CACHE && MyISARUnity.arStatus >= ARStatus.STATUS_RUNNED)
+        if (MyISARUnity.arplayMode == ARPlayMode.MODE_CACHE && MyISARUnity.arStatus >= ARThemeStatus.STATUS_LOAD_FINISHED)
         {
             string themeData = size.x + "&" + size.y + "&" + themeName;
 
@@ -95,7 +94,7 @@ public class ISARDerivedBehaviour : ISARBehaviour
         {
             iTween.Stop(this.gameObject);
             // 根据参数来决定是否停止更新姿态
-            if ((!ISARThemeDerivedManager.isSupportShowAndHideWithTrackingStatus && MyISARUnity.themeARModelFrom == ThemeARModel.AR_MODE_FROM_GAME_APP)
+            if ((!ISARThemeDerivedManager.isSupportShowAndHideWithTrackingStatus && MyISARUnity.themeARModelFrom == ThemeARModel.AR_MODE_FROM_SEARCH)
                 || (!ISARThemeDerivedManager.isSupportShowAndHideWithTrackingStatus_FromDiscovery && MyISARUnity.themeARModelFrom == ThemeARModel.AR_MODE_FROM_OTHER))
             {
                 UpdateCameraPositionAndRotationAniamtion();
@@ -142,7 +141,7 @@ public class ISARDerivedBehaviour : ISARBehaviour
             }
             if (ISARThemeDerivedManager.Instance != null)
             {
-                FingerUtils.SetParticleSystemScale(ISARThemeDerivedManager.Instance.gameObject);
+                FingerUtils.SetParticleSystemScale(ISARThemeDerivedManager.Instance.gameObject, null, false);
             }
         }
 
@@ -151,7 +150,7 @@ public class ISARDerivedBehaviour : ISARBehaviour
         if (ISARThemeDerivedManager.Instance)
         {
             ISARThemeDerivedManager.Instance.BeginTouchFinger(status == TrackingStatus.LOST);
-            bool isShowObjectWhenTrackLost = ((ISARThemeDerivedManager.isSupportShowAndHideWithTrackingStatus && MyISARUnity.themeARModelFrom == ThemeARModel.AR_MODE_FROM_GAME_APP)
+            bool isShowObjectWhenTrackLost = ((ISARThemeDerivedManager.isSupportShowAndHideWithTrackingStatus && MyISARUnity.themeARModelFrom == ThemeARModel.AR_MODE_FROM_SEARCH)
                 || (ISARThemeDerivedManager.isSupportShowAndHideWithTrackingStatus_FromDiscovery && MyISARUnity.themeARModelFrom == ThemeARModel.AR_MODE_FROM_OTHER));
             if (isShowObjectWhenTrackLost 
                 && MyISARUnity.themeMode == ThemeMode.AR_MODE 
@@ -269,7 +268,7 @@ public class ISARDerivedBehaviour : ISARBehaviour
     public void UpdateCameraRotateAround()
     {
         UpdateCameraPositionAndRotationNoAniamtion();
-        if (MyISARUnity.themeMode == ThemeMode.UnAR_MODE && MyISARUnity.arStatus > ARStatus.STATUS_INIT)
+        if (MyISARUnity.themeMode == ThemeMode.UnAR_MODE && MyISARUnity.arStatus > ARThemeStatus.STATUS_INIT)
         {
             Vector3 rotate = MyISARUnity.themeRotate;
             if (rotate.x != 0)
@@ -437,7 +436,7 @@ public class ISARDerivedBehaviour : ISARBehaviour
             Vector2 size = MyISARUnity.arThemeSize;
             float modellPositionZ = camera.projectionMatrix.m00 * size.x * 5f / 0.765625f;
             float modellPositionY = modellPositionZ;
-            bool isShowObjectWhenTrackLost = ((ISARThemeDerivedManager.isSupportShowAndHideWithTrackingStatus && MyISARUnity.themeARModelFrom == ThemeARModel.AR_MODE_FROM_GAME_APP)
+            bool isShowObjectWhenTrackLost = ((ISARThemeDerivedManager.isSupportShowAndHideWithTrackingStatus && MyISARUnity.themeARModelFrom == ThemeARModel.AR_MODE_FROM_SEARCH)
                 || (ISARThemeDerivedManager.isSupportShowAndHideWithTrackingStatus_FromDiscovery && MyISARUnity.themeARModelFrom == ThemeARModel.AR_MODE_FROM_OTHER));
 
             if (MyISARUnity.trackingStatus == TrackingStatus.TRACKING
@@ -448,7 +447,7 @@ public class ISARDerivedBehaviour : ISARBehaviour
         }
         if (ISARThemeDerivedManager.Instance != null)
         {
-            FingerUtils.SetParticleSystemScale(ISARThemeDerivedManager.Instance.gameObject);
+            FingerUtils.SetParticleSystemScale(ISARThemeDerivedManager.Instance.gameObject, null, false);
         }
     }
 

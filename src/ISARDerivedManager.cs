@@ -258,7 +258,7 @@ public class ISARDerivedManager : ISARManager
     public void ResetARThemePosition()
     {
         bool _isSupportChangeWithTrackingStatus = (ISARThemeDerivedManager.isSupportShowAndHideWithTrackingStatus && MyISARUnity.themeARModelFrom == ThemeARModel.AR_MODE_FROM_SEARCH) || ((ISARThemeDerivedManager.isSupportShowAndHideWithTrackingStatus_FromDiscovery == true) && (MyISARUnity.themeARModelFrom == ThemeARModel.AR_MODE_FROM_OTHER));
-        if ((MyISARUnity.trackingStatus == TrackingStatus.ISAR_TRACKER_UNTRACKED)  && (_isSupportChangeWithTrackingStatus == false))
+        if ((MyISARUnity.trackingStatus == TrackingStatus.LOST)  && (_isSupportChangeWithTrackingStatus == false))
         {
             ISARDerivedBehaviour.Instance.ResetScreenCenter();
         }
@@ -297,7 +297,7 @@ public class ISARDerivedManager : ISARManager
         {
             bool _isSupportChangeWithTrackingStatus = (ISARThemeDerivedManager.isSupportShowAndHideWithTrackingStatus && MyISARUnity.themeARModelFrom == ThemeARModel.AR_MODE_FROM_SEARCH) || ((ISARThemeDerivedManager.isSupportShowAndHideWithTrackingStatus_FromDiscovery == true) && (MyISARUnity.themeARModelFrom == ThemeARModel.AR_MODE_FROM_OTHER));
 
-            if ((_isSupportChangeWithTrackingStatus == true) && (MyISARUnity.themeMode == ThemeMode.THEME_MODE_IMG_AR) && (MyISARUnity.trackingStatus == TrackingStatus.ISAR_TRACKER_UNTRACKED))
+            if ((_isSupportChangeWithTrackingStatus == true) && (MyISARUnity.themeMode == ThemeMode.AR_MODE) && (MyISARUnity.trackingStatus == TrackingStatus.LOST))
             {
                 if (ISARThemeDerivedManager.Instance)
                 {
@@ -323,7 +323,7 @@ public class ISARDerivedManager : ISARManager
         {
             bool _isSupportChangeWithTrackingStatus = (ISARThemeDerivedManager.isSupportShowAndHideWithTrackingStatus && MyISARUnity.themeARModelFrom == ThemeARModel.AR_MODE_FROM_SEARCH) || ((ISARThemeDerivedManager.isSupportShowAndHideWithTrackingStatus_FromDiscovery == true) && (MyISARUnity.themeARModelFrom == ThemeARModel.AR_MODE_FROM_OTHER));
 
-            if ((_isSupportChangeWithTrackingStatus == true) && (MyISARUnity.themeMode == ThemeMode.THEME_MODE_IMG_AR) && (MyISARUnity.trackingStatus == TrackingStatus.ISAR_TRACKER_UNTRACKED))
+            if ((_isSupportChangeWithTrackingStatus == true) && (MyISARUnity.themeMode == ThemeMode.AR_MODE) && (MyISARUnity.trackingStatus == TrackingStatus.LOST))
             {
                 if (ISARThemeDerivedManager.Instance)
                 {

@@ -192,6 +192,11 @@ public class ISARLoadEffectShow : MonoBehaviour {
     }
 
     void OnDestroy() {
+        // The staged effects (Effect is one of them) hang on the parent: destroy them first.
+        for (int i = 0; i < tempEffectList.Length; i++) {
+            if (tempEffectList[i] != null)
+                UnityEngine.Object.Destroy(tempEffectList[i]);
+        }
         this.clearEffect();
         base.StopCoroutine("runPercent");
         if (Effect != null) {

@@ -160,6 +160,8 @@ public class ISARPageDerivedManager : ISARPageManager
 		hash.Add("oncompletetarget",this.gameObject);
 		hash.Add("name",go.name);
 		iTween.ScaleTo(go,hash);
+		hash = (Hashtable)hash.Clone();
+		hash.Remove("oncomplete");
 		iTween.MoveTo(go,hash);
 		isEndBeginAni = true;
 	}

@@ -96,7 +96,7 @@ public abstract class ISARPageManager : MonoBehaviour
 						    IDictionary itemActionDict = fixedButtons[i]["action"].EnsureDictionary();
 						
 						    if (itemActionDict.Contains ("type"))  {														
-							    if ((int)(fixedButtons[i]["action"]["type"]) == (int)(ActionType.FORM)) {  //如果是表单按钮，需要构建相应的表单地址
+							    if ((int)(fixedButtons[i]["action"]["type"]) == (int)(ActionType.FORM_CONTENT)) {  //如果是表单按钮，需要构建相应的表单地址
 								
 									string form_url = "/html/h5_form.html?topic_id="+MyISARUnity.themeTopicID+"&page_id="+fixedButtons[i]["page_id"]+
 				    					"&widget_id="+fixedButtons[i]["widget_id"]+"&form_way="+"2";								
@@ -280,7 +280,7 @@ public abstract class ISARPageManager : MonoBehaviour
 		
 		JsonData widgetsData = pageData["widgets"];
 		
-		if(!widgetsData.IsArray)	yield return null;
+		if(!widgetsData.IsArray)	yield break;
 		
 		allWidgetLoaded = false;        
 		ISARDerivedManager.Instance.EnableModelLight(0.4f);

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using System.Collections;
 using LitJson;
-using MoviePlayHelper;
 using System.Collections.Generic;
 
 public class ISARThemeDerivedManager : ISARThemeManager
@@ -132,7 +131,7 @@ public class ISARThemeDerivedManager : ISARThemeManager
 	/// <param name="pageDir">Page dir.</param>
     public void PlayPage(string pageDir)
     {
-        if (MyISARUnity.arStatus < ARStatus.DATA_DOWNLOADED)
+        if (MyISARUnity.arStatus < ARThemeStatus.STATUS_LOAD_INFOMATION)
         {
             return;
         }
@@ -208,7 +207,7 @@ public class ISARThemeDerivedManager : ISARThemeManager
 	/// </summary>
 	public void PlayCurrentPageAgain()
 	{
-		if (MyISARUnity.arStatus < ARStatus.DATA_DOWNLOADED)
+		if (MyISARUnity.arStatus < ARThemeStatus.STATUS_LOAD_INFOMATION)
 		{
 			return;
 		}
@@ -854,8 +853,8 @@ public class ISARThemeDerivedManager : ISARThemeManager
         MyISARUnity.downloadResourcesError = false;
         if (pagesArray.Count > 0)
         {
-            GameObject pageObj = pagesArray[currentPage];
-            ISARPageManager pageManager = pageObj.GetComponent<ISARPageManager>();
+            GameObject pageObj = CurrentPageObject();
+            ISARPageManager pageManager = pageObj != null ? pageObj.GetComponent<ISARPageManager>() : null;
             if (pageManager)
             {
                 StartCoroutine(pageManager.LoadPageWidgets());
@@ -878,8 +877,8 @@ public class ISARThemeDerivedManager : ISARThemeManager
 		if (isPlay) {
 			if (MyISARUnity.waitFullScreenVideo) {
 				ISARVideoPlayer videoPlayer = MyISARUnity.waitFullScreenVideo;
-				MediaPlayState _stateNow = videoPlayer.CurrentState;
-				if (_stateNow != MediaPlayState.ERROR && _stateNow != MediaPlayState.NOT_READY) {
+				MoviePlayHelper.MediaPlayState _stateNow = videoPlayer.CurrentState;
+				if (_stateNow != MoviePlayHelper.MediaPlayState.ERROR && _stateNow != MoviePlayHelper.MediaPlayState.NOT_READY) {
 					videoPlayer.MyVideoPlayer.PlayVideo (true, videoPlayer.MyVideoPlayer.GetCurrentPlayPosition ());
 				}
 			}

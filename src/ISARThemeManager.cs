@@ -1,6 +1,5 @@
 using UnityEngine;
 using LitJson;
-using YXARDoll;
 using System.Collections;
 using System;
 using System.Collections.Generic;
@@ -178,7 +177,7 @@ public abstract class ISARThemeManager : MonoBehaviour
                                 showMoveAction = true;
                         }
                             
-                        if ((int)moveType >= (int)ISARPageManager.MoveType.MOVE_ZOOM_OUT && showMoveAction) {
+                        if ((int)moveType >= (int)ISARPageManager.MoveType.MOVE_SCALE && showMoveAction) {
                             //calculate the scorll offset, and scale, if it is bigger than 1, we should recale these
                             float percentage = 1-Mathf.Abs(moveOffset) / 10;
                                 percentage = Mathf.Max(percentage,0.9f);
@@ -332,7 +331,7 @@ public abstract class ISARThemeManager : MonoBehaviour
             MyISARUnity.themeImageHidden = showTopic;
         }
 
-        if (MyISARUnity.trackingStatus == TrackingStatus.IMAGE)
+        if (MyISARUnity.trackingStatus == TrackingStatus.LOST)
         {
             gameObject.transform.localEulerAngles = MyISARUnity.picture_angle + new Vector3(0, ISARDerivedBehaviour.Instance.gameObject.transform.eulerAngles.y, 0);
         }
@@ -916,7 +915,7 @@ public abstract class ISARThemeManager : MonoBehaviour
         return null;
     }
 
-    private GameObject CurrentPageObject() {
+    protected GameObject CurrentPageObject() {
         for (int i = 0; i < pagesArray.Count; i++) {
             GameObject obj = pagesArray[i];
             ISARPageManager pageManager = obj.GetComponent<ISARPageManager>();

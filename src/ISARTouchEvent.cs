@@ -19,7 +19,7 @@ public class ISARTouchEvent : MonoBehaviour {
 
     bool isModelScale = false;
 
-    public TouchType type = TouchType.TOUCH_SERVER_IMAGE;
+    public TouchType type = TouchType.Model;
 
     Vector2 lastTouchDelta = Vector2.zero;
     Vector3 tempWorldPos = Vector3.zero;
@@ -37,7 +37,7 @@ public class ISARTouchEvent : MonoBehaviour {
     /// </summary>
     public void SetTouchEnable(bool b)
     {
-        if (type == TouchType.TOUCH_SERVER_IMAGE)
+        if (type == TouchType.Model)
         {
             listenerGo = gameObject;
         }
@@ -76,7 +76,7 @@ public class ISARTouchEvent : MonoBehaviour {
 
     private void AddListenerFun()
     {
-        if (type == TouchType.TOUCH_SERVER_IMAGE)
+        if (type == TouchType.Model)
         {
             MessengerTouch.AddListener<GameObject>("Event_Drag", null, gameObject);
             MessengerTouch.AddListener<GameObject>("Event_Rotate", null, gameObject);
@@ -99,7 +99,7 @@ public class ISARTouchEvent : MonoBehaviour {
     void OnEnable()
     {
         bEnable = true;       
-        if (type == TouchType.TOUCH_SERVER_IMAGE)
+        if (type == TouchType.Model)
         {
             if (MyISARUnity.trackingStatus == TrackingStatus.TRACKING)
             {
@@ -169,7 +169,7 @@ public class ISARTouchEvent : MonoBehaviour {
 
         if (bEnable)
         {
-            if (type == TouchType.TOUCH_SERVER_IMAGE)
+            if (type == TouchType.Model)
             {
                 if(MyISARUnity.trackingStatus == TrackingStatus.TRACKING)
                 {

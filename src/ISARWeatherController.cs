@@ -332,7 +332,7 @@ public class ISARWeatherController : MonoBehaviour {
 			if (!isLoadOk) {
 				return;
 			}
-			if (hazeIndex < weatherNames.Length) {
+			if ((int)WeatherType.Fog + type < weatherNames.Length) {
 				GameObject asset = getEffect ((int)WeatherType.Fog + type);
 				hazeEffect = Instantiate(asset) as GameObject;
 				hazeEffect.SetActive(true);

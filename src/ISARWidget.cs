@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using Debuger;
 using LitJson;
 using UnityEngine;
 using UnityEngine.UI;
@@ -714,7 +713,7 @@ public class ISARWidget
                                     }
                                     else
                                     {
-                                        fontSize = (int) widgetData["t_font_size"];
+                                        fontSize = int.Parse(strTempFontSize);
                                     }
                                 }
                             }
@@ -783,7 +782,7 @@ public class ISARWidget
                                         }
                                         else
                                         {
-                                            fontSiz = (int)widgetData["t_font_size"];
+                                            fontSiz = int.Parse(strTempFontSize);
                                         }
                                     }
                         }
@@ -800,6 +799,7 @@ public class ISARWidget
             case Widget_Type.SEQUENCE:
                 widgetObject = Resources.Load("SequenceWidget") as GameObject;
                 yield return widgetObject;
+                resourceURL = MyISARUnity.ResourceURLLocal((string)widgetData["md5"]);
                 string widgeURL = MyISARUnity.ResourceNameInAssetBundleWithURL(resourceURL);
                 if (pageAssetBundle != null && pageAssetBundle.Contains(widgeURL))
                 {

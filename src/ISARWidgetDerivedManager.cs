@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
 using LitJson;
-using ARM.Utilities;
 
 public class ISARWidgetDerivedManager: ISARWidgetManager
 {
@@ -108,7 +107,7 @@ public class ISARWidgetDerivedManager: ISARWidgetManager
                       else if(spriteRenderers[i].materials[j] != null && spriteRenderers[i].materials[j].shader != null)
                       {
                           if (Shader.Find(spriteRenderers[i].materials[j].shader.name) == null ||
-                              spriteRenderers[i].sharedMaterials[j].shader.name.Equals("Standard"))
+                              spriteRenderers[i].materials[j].shader.name.Equals("Standard"))
                           {
                               spriteRenderers[i].materials[j].shader = Shader.Find("Sprites/Default");
                           }

@@ -12,8 +12,6 @@ public abstract class ISARWidgetManager : MonoBehaviour
 	public bool isDisappearAnimationsPlaying = false;
 	public bool isAppearAnimationsPlaying = false;
 	
-	private AndroidJavaObject javaObj;
-
 	private float addWaitInitTime = 2f;
 	
 	void Awake()
@@ -398,7 +396,7 @@ public abstract class ISARWidgetManager : MonoBehaviour
 		
 		for(int i = 0; i < widgetGroupAnimation.Count; ++i)
 		{
-			if(widget.widgetObject.GetComponent<Renderer>().enabled)
+			if(widget.widgetType != Widget_Type.MODEL && widget.widgetObject.GetComponent<Renderer>() != null && widget.widgetObject.GetComponent<Renderer>().enabled)
 			{
 				widget.widgetObject.GetComponent<Renderer>().enabled = false;
 			}
@@ -627,7 +625,7 @@ public abstract class ISARWidgetManager : MonoBehaviour
 					GIFPlayBehaviour gifplayer=widget.widgetObject.GetComponent<GIFPlayBehaviour>();
 					if(gifplayer)
 					{
-						gifplayer.Load(widget.resourceURL);
+						gifplayer.Load(widget.resourceURL, true);
 					}
 				}
 				else if(widget.widgetType == Widget_Type.VIDEO)
@@ -855,7 +853,7 @@ public abstract class ISARWidgetManager : MonoBehaviour
 		{
 			if(iTween.HasTweens(widget.widgetObject))
 			{
-				iTween.Stop(widget.widgetObject, "move");
+				iTween.Stop(widget.widgetObject, "color");
 				yield return new WaitForSeconds(0.01f);
 			}
 			
@@ -900,8 +898,8 @@ public abstract class ISARWidgetManager : MonoBehaviour
 	{
 		AppareWidget();
 		
-		Vector3 fromWidgetScale = Vector3.Scale(baseAnimation.startValue == Vector4.zero?Vector4.one:baseAnimation.startValue, widget.widgetScale);
-		fromWidgetScale = new Vector3(fromWidgetScale.x, fromWidgetScale.z, fromWidgetScale.y);
+		Vector4 fromValue = baseAnimation.startValue == Vector4.zero?Vector4.one:baseAnimation.startValue;
+		Vector3 fromWidgetScale = Vector3.Scale(new Vector3(fromValue.x, fromValue.z, fromValue.y), widget.widgetScale);
 		Vector3 toWidgetScale = Vector3.Scale(new Vector3(baseAnimation.endValue.x, baseAnimation.endValue.z, baseAnimation.endValue.y), widget.widgetScale);
 		
 		widget.widgetObject.transform.localScale = fromWidgetScale;
@@ -962,7 +960,7 @@ public abstract class ISARWidgetManager : MonoBehaviour
 		if(widget.widgetType == Widget_Type.MODEL)
 		{
 			transform.localScale = startScale;
-			FingerUtils.SetParticleSystemScale(widget.widgetObject);
+			FingerUtils.SetParticleSystemScale(widget.widgetObject, null, false);
 		}
 		else
 		{
@@ -978,7 +976,7 @@ public abstract class ISARWidgetManager : MonoBehaviour
 		animationParams.Add("easetype",baseAnimation.easeType);
 		animationParams.Add("looptype",baseAnimation.loopType);
 		animationParams.Add("repeatcount",baseAnimation.repeatCount);
-		StartCoroutine(AnimationScaleOnComplete(groupAnimation.duration));
+		StartCoroutine(AnimationScaleOnComplete(groupAnimation.delayTime + groupAnimation.duration));
 		
 		if(widget.widgetType == Widget_Type.MODEL)
 		{
@@ -1196,6 +1194,7 @@ public abstract class ISARWidgetManager : MonoBehaviour
 	private void PathTo(WidgetGroupAnimation groupAnimation, WidgetBaseAnimation baseAnimation)
 	{
 		//path在这个方法进行：按照宽度：图片宽度=空间的绝对比值。高度同理！
+		if(baseAnimation.paths == null) return;
 		Vector3[] paths = new Vector3[baseAnimation.paths.Length];
 		for(int i = 0; i < paths.Length; ++i)
 		{
@@ -1210,7 +1209,7 @@ public abstract class ISARWidgetManager : MonoBehaviour
 		if(paths != null)
 		{
 			AppareWidget();
-			gameObject.transform.position = paths[0];
+			gameObject.transform.localPosition = paths[0];
 			
 			Hashtable animationParams = new Hashtable();
 			animationParams.Add("path",paths);
@@ -1284,7 +1283,7 @@ public abstract class ISARWidgetManager : MonoBehaviour
 				DestoryWidgetObject(false);
 			}
 		}
-		FingerUtils.SetParticleSystemScale(widget.widgetObject);
+		FingerUtils.SetParticleSystemScale(widget.widgetObject, null, false);
 	}
 	
 	public void AnimationOnUpdate_UV_offset(Vector2 newValue)
@@ -1583,16 +1582,7 @@ public abstract class ISARWidgetManager : MonoBehaviour
 	}
 	private AndroidJavaObject GetJavaObject(string musicID)
 	{
-		if(javaObj == null)
-		{
-			javaObj = MyISARUnity.GetObjectWithURL(musicID);
-			if(javaObj == null)
-			{
-				javaObj = new AndroidJavaObject("com.nortavio.ar.unity.ISARMusicPlayer");
-			}
-		}
-		
-		return javaObj;
+		return MyISARUnity.GetObjectWithURL(musicID);
 	}
 	
 	private void ISARDeinitMusicPlayerImpl()
@@ -1609,7 +1599,8 @@ public abstract class ISARWidgetManager : MonoBehaviour
 					for(int j = 0; j < keys.Count; ++j)
 					{
 						string keyString = keys[j];
-						GetJavaObject(keyString).Call("DeinitMusic");
+						AndroidJavaObject javaPlayer = GetJavaObject(keyString);
+						if(javaPlayer != null) javaPlayer.Call("DeinitMusic");
 					}
 				}
 			}

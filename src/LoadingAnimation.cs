@@ -80,7 +80,7 @@ public class LoadingAnimation : MonoBehaviour {
 		                    Debug.Log("not get texture  fileName = "+textureName);
 		                }
 
-		                renderer.material.mainTexture = frameTexture;
+		                GetComponent<Renderer>().material.mainTexture = frameTexture;
 		                Resources.UnloadUnusedAssets();
 
 		                if(currentIndex == 0 || currentIndex == LoadingFramesCount - 1){

@@ -198,10 +198,10 @@ static internal class MessengerRayEvent {
     public static void OnCallBack(GameObject go) {
     }
 
-    public static void OnCallBack(GameObject go, object obj)
+    public static void OnCallBack<U>(GameObject go, U obj)
     {
     }
-    public static void OnCallBack(GameObject go, object obj, object obj2)
+    public static void OnCallBack<U, V>(GameObject go, U obj, V obj2)
     {
     }
 

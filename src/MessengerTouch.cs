@@ -204,9 +204,9 @@ internal static class MessengerTouch {
     /// </summary>
     public static void OnCallBack(GameObject go) {
     }
-    public static void OnCallBack(GameObject go, object obj) {
+    public static void OnCallBack<U>(GameObject go, U obj) {
     }
-    public static void OnCallBack(GameObject go, object obj, object obj2) {
+    public static void OnCallBack<U, V>(GameObject go, U obj, V obj2) {
     }
     /// <summary>
     /// Registers under the shared sentinel object instead of a scene object.

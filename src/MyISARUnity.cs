@@ -803,7 +803,6 @@ public static class MyISARUnity
 	
 	public static void ResolvingThemeARImageSize(string imageSize)
 	{
-		MyISARUnity.arImageSize = imageSize;
 		if (!string.IsNullOrEmpty (imageSize)) {
 			MyISARUnity.arImageSize = imageSize;
 		}

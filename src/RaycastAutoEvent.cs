@@ -36,7 +36,7 @@ public class RaycastAutoEvent : MonoBehaviour
         }
         if (raycastUIGo == null)
             CreateRaycastUIGo();
-        if (ISARThemeDerivedManager.Instance && MyISARUnity.themeMode == ISARThemeMode.FOUREIGHT_PANORAMIC && MyISARUnity.trackingStatus == TrackingStatus.TRACKING)
+        if (ISARThemeDerivedManager.Instance && MyISARUnity.themeMode == ThemeMode.FOUREIGHT_PANORAMIC && MyISARUnity.trackingStatus == TrackingStatus.TRACKING)
             raycastUIGo.SetActive(true);
         else
         {
@@ -183,7 +183,7 @@ public class RaycastAutoEvent : MonoBehaviour
             return;
         }
         currControl_Go = red.go;
-        MessengerRayEvent.Broadcast("Raycast_Event_Click", red.go);
+        MessengerRayEvent.Broadcast<GameObject>("Raycast_Event_Click", red.go);
     }
 
     private void PlayTriggerAnim(bool b)

@@ -193,12 +193,12 @@ public abstract class ISARManager : MonoBehaviour {
         MyISARUnity.arThemeSize = new Vector2 (sx / 10.0f, sy / 10.0f);
         MyISARUnity.arThemeOffsetSize = new Vector2 (sx, sy) / 2.0f;
         if (ISARDerivedBehaviour.Instance) {
-            if (MyISARUnity.themeARModelFrom == ThemeARModel.AR_MODE_FROM_FOLLOW) {
+            if (MyISARUnity.themeARModelFrom == ThemeARModel.AR_MODE_FROM_SEARCH) {
                 MyISARUnity.themeMode = ThemeMode.AR_MODE;
                 ISARDerivedBehaviour.Instance.UpdateCameraPositionAndRotationNoAniamtion ();
             } else {
                 ISARDerivedBehaviour.Instance.UpdateCameraRotateAround ();
-                int themeARFrom = int.Parse (themeDic [3]);
+                int themeARFrom = themeDic.Length > 3 ? int.Parse (themeDic [3]) : 0;
                 if (themeARFrom == 2) {
                     MyISARUnity.themeMode = ThemeMode.AR_MODE;
                 } else {
@@ -281,7 +281,7 @@ public abstract class ISARManager : MonoBehaviour {
         if (isSearchOther) {
             ISARThemeDerivedManager.Instance.BeginTouchFinger (true);
         } else {
-            bool isLost = MyISARUnity.trackingStatus == ARTrackingStatus.NOT_TRACK ? true : false;
+            bool isLost = MyISARUnity.trackingStatus == TrackingStatus.LOST ? true : false;
             if (ISARThemeDerivedManager.Instance) {
                 ISARThemeDerivedManager.Instance.BeginTouchFinger (isLost);
             }
@@ -291,8 +291,8 @@ public abstract class ISARManager : MonoBehaviour {
             ISARThemeDerivedManager.Instance.ResetInitPoint ();
         }
         
-        bool bSupport = ((ISARThemeDerivedManager.isSupportShowAndHideWithTrackingStatus && MyISARUnity.themeARModelFrom == ThemeARModel.AR_MODE_FROM_FOLLOW) || (ISARThemeDerivedManager.isSupportShowAndHideWithTrackingStatus_FromDiscovery && MyISARUnity.themeARModelFrom == ThemeARModel.AR_MODE_FROM_OTHER));
-        if (bSupport && MyISARUnity.themeMode == ThemeMode.AR_MODE && MyISARUnity.trackingStatus == ARTrackingStatus.NOT_TRACK) {
+        bool bSupport = ((ISARThemeDerivedManager.isSupportShowAndHideWithTrackingStatus && MyISARUnity.themeARModelFrom == ThemeARModel.AR_MODE_FROM_SEARCH) || (ISARThemeDerivedManager.isSupportShowAndHideWithTrackingStatus_FromDiscovery && MyISARUnity.themeARModelFrom == ThemeARModel.AR_MODE_FROM_OTHER));
+        if (bSupport && MyISARUnity.themeMode == ThemeMode.AR_MODE && MyISARUnity.trackingStatus == TrackingStatus.LOST) {
             if (ISARThemeDerivedManager.Instance) {
                 ISARThemeDerivedManager.Instance.ThemeShowAndHide (false);
             }
