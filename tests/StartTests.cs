@@ -39,3 +39,93 @@ public class StartTests
 		Assert.True((bool)loading.runAnimation);
 	}
 }
+
+public class ThemeStartTests
+{
+	static Session Started(string message, string argument)
+	{
+		var s = new Session();
+		s.Send("ISARCamera", "ARRequestAndInitCamera");
+		s.Wait(1f);
+		s.Send("ISARCamera", message, argument);
+		s.Wait(1f);
+		return s;
+	}
+
+	[Theory]
+	[InlineData("StartThemeFromSearch", "320&213&demo&1", true)]
+	[InlineData("StartThemeFromOther", "320&213&demo", true)]
+	[InlineData("StartThemeFromCache", "320&213&demo", true)]
+	[InlineData("InitARTheme", "demo", false)]
+	public void EachStartMakesTheThemeAndWaitsForItsData(string message, string argument, bool loadingEffect)
+	{
+		var s = Started(message, argument);
+		int init = s.Calls.IndexOf("ISARThemeStatus(3)");
+		Assert.True(init >= 0);
+		Assert.True(s.Calls.IndexOf("ISARThemeStatus(4)") > init);
+		Assert.True(s.Alive(s.Find("ARTheme(Clone)")));
+		Assert.Equal(loadingEffect, s.Alive(s.Find("LoadEffect(Clone)")));
+		Assert.Empty(s.Errors);
+	}
+
+	[Fact]
+	public void InitISARDataSetsScreenScaleAndAndroidVersion()
+	{
+		var s = new Session();
+		s.Send("ISARCamera", "InitISARData", "2&28");
+		Assert.Equal(2, (int)s.Static("MyISARUnity", "screenScale"));
+		Assert.Equal(28, (int)s.Static("MyISARUnity", "androidSystemVersion"));
+	}
+
+	[Fact]
+	public void TrackingShowsTheThemeAndLosingItHidesIt()
+	{
+		// "&0": from a search, in AR mode (the theme follows the target); "&1" is the non-AR demo
+		var s = Started("StartThemeFromSearch", "320&213&demo&0");
+		dynamic theme = s.Find("ARTheme(Clone)");
+		// a lost theme is moved far out of view (ThemeShowAndHide), a tracked one stands at the target
+		Assert.True(System.Math.Abs((float)theme.transform.localPosition.y) > 10000f);
+		s.Send("ISARCamera", "StartAR");
+		s.Track(true);
+		s.Wait(0.2f);
+		Assert.Equal("ISARARStatus(1)", s.Calls.FindLast(c => c.StartsWith("ISARARStatus")));
+		Assert.Equal(0f, (float)theme.transform.localPosition.y, 1);
+		s.Track(false);
+		s.Wait(0.2f);
+		Assert.Equal("ISARARStatus(0)", s.Calls.FindLast(c => c.StartsWith("ISARARStatus")));
+		Assert.True(System.Math.Abs((float)theme.transform.localPosition.y) > 10000f);
+	}
+
+	[Fact]
+	public void ThemeHiddenAndSetThemeHiddenSwitchTheThemeOff()
+	{
+		var s = Started("StartThemeFromSearch", "320&213&demo&1");
+		dynamic theme = s.Find("ARTheme(Clone)");
+		s.Send("ISARCamera", "ThemeHidden", "true");
+		Assert.False((bool)theme.activeSelf);
+		s.Send("ISARCamera", "ThemeHidden", "false");
+		Assert.True((bool)theme.activeSelf);
+		s.Send("ISARCamera", "SetThemeHidden", "true");
+		Assert.False((bool)theme.activeSelf);
+		s.Send("ISARCamera", "SetThemeHidden", "false");
+		Assert.True((bool)theme.activeSelf);
+	}
+
+	[Fact]
+	public void DestroyRemovesTheThemeKeepsTheSceneAndReportsLater()
+	{
+		var s = Started("StartThemeFromSearch", "320&213&demo&1");
+		s.Send("ISARCamera", "DestroyARTheme", "1");
+		s.Frame();
+		Assert.False(s.Alive(s.Find("ARTheme(Clone)")));
+		Assert.Equal("ISARThemeStatus(0)", s.Calls.FindLast(c => c.StartsWith("ISARThemeStatus")));
+		Assert.DoesNotContain("ISARDestroyThemeOk(1)", s.Calls);
+		s.Wait(0.6f);
+		Assert.Equal(1, s.Count("ISARDestroyThemeOk(1)"));
+		foreach (string kept in new[] { "ISARCamera", "ISARCamera/CameraBackground", "EventSystem" })
+			Assert.True(s.Alive(s.Find(kept)), kept);
+
+		s.Send("ISARCamera", "DestroyARTheme", "1");
+		Assert.Equal(2, s.Count("ISARDestroyThemeOk(1)"));
+	}
+}
