@@ -143,7 +143,7 @@ public static class ISARStart
         foreach (string weatherName in weatherNames)
         {
             GameObject effect = Prefab(weatherName);
-            effect.AddComponent<AudioSource>();
+            effect.AddComponent<AudioSource>().clip = Clip(weatherName);
             Register(weatherName, effect);
         }
     }
