@@ -3,7 +3,8 @@
  * the camera facing it. The circle is flat in its local x/z plane (as Unity's plane: radius 5 of
  * its units). Each frame it follows the flying Golds: a Gold whose path since the last frame
  * crossed the circle's plane within the radius (plus half the Gold's size) is caught. A catch
- * adds the Gold's money to score, counts a red packet (type 1) in hongbaoCount, hides the Gold,
+ * adds the Gold's money to score, counts a red packet (type 1) in hongbaoCount, destroys the Gold
+ * (MainController drops destroyed ones from its flying list, so a pause does not show it again),
  * dispatches "collisonCircle" with the Gold and "cicleState" with the Gold's type, and plays the
  * Sound clip of that type.
  */
@@ -69,7 +70,7 @@ public class CircleController : MonoBehaviour
         {
             hongbaoCount++;
         }
-        gold.gameObject.SetActive(false);
+        Destroy(gold.gameObject);
         EventManager.Single.dispatcherEvent("collisonCircle", gold);
         EventManager.Single.dispatcherEvent("cicleState", gold.type);
         Sound sound = GetComponent<Sound>();
