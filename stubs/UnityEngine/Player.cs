@@ -62,6 +62,7 @@ namespace UnityEngine
 			GameObject go = GameObject.Find(objectName);
 			if (go == null) { Debug.LogError("SendMessage: no object " + objectName); return; }
 			go.SendMessage(method, argument, SendMessageOptions.RequireReceiver);
+			StepCoroutines(true); // the message comes within a frame, whose end follows it
 		}
 
 		public static void ApplicationPause(bool paused)
