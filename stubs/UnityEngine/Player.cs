@@ -61,7 +61,10 @@ namespace UnityEngine
 		{
 			GameObject go = GameObject.Find(objectName);
 			if (go == null) { Debug.LogError("SendMessage: no object " + objectName); return; }
+			var before = coroutines.ToList();
 			go.SendMessage(method, argument, SendMessageOptions.RequireReceiver);
+			// The message comes within a frame: what it started to wait for the end of the frame goes on at that end.
+			foreach (var c in coroutines.Except(before).Where(c => c.waitFor is WaitForEndOfFrame).ToList()) Advance(c);
 		}
 
 		public static void ApplicationPause(bool paused)
