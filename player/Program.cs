@@ -44,6 +44,15 @@ static class Program
 		Player.Frame(FrameTime);
 	}
 
+	// Where a scene object is: on screen (pixels, and its distance), in the world, turned, scaled.
+	static void Show(string name)
+	{
+		GameObject g = GameObject.Find(name);
+		if (g == null) throw new ArgumentException("no object " + name);
+		Transform t = g.transform;
+		Console.WriteLine(g.name + ": screen " + Camera.main.WorldToScreenPoint(t.position) + " position " + t.position + " rotation " + t.eulerAngles + " scale " + t.lossyScale);
+	}
+
 	static void Run(string line)
 	{
 		string[] w = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
@@ -56,6 +65,7 @@ static class Program
 			case "gyro": Input.gyro.attitude = new Quaternion(F(w[1]), F(w[2]), F(w[3]), F(w[4])); return;
 			case "pause": Player.ApplicationPause(true); return;
 			case "resume": Player.ApplicationPause(false); return;
+			case "show": Show(line.Substring(5).Trim()); return;
 		}
 		if (w.Length < 2) throw new ArgumentException("expected: <object> <method> [argument]");
 		int start = line.IndexOf(w[1], line.IndexOf(w[0]) + w[0].Length) + w[1].Length;
