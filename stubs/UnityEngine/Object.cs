@@ -313,6 +313,7 @@ namespace UnityEngine
 		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal string methodName;
 		internal object waitFor;
+		internal int frame; // the frame it yielded in (a message between frames is in the next one)
 		internal bool done;
 	}
 	public sealed class WaitForSeconds : YieldInstruction

@@ -41,6 +41,7 @@ namespace UnityEngine
 			Time.deltaTime = deltaTime;
 			Time.time += deltaTime;
 			Time.frameCount++;
+			inFrame = true;
 			Input.BeginFrame();
 			foreach (var b in Running().Where(b => !b.started)) { b.started = true; b.Message("Start"); }
 			Input.SendMouseEvents();
@@ -54,7 +55,9 @@ namespace UnityEngine
 			StepCoroutines(true);
 			RunDestroys();
 			Input.EndFrame();
+			inFrame = false;
 		}
+		static bool inFrame;
 
 		/// <summary>What UnitySendMessage does: the named object's method, with one string argument or none.</summary>
 		public static void SendMessage(string objectName, string method, string argument)
@@ -106,7 +109,7 @@ namespace UnityEngine
 				case Coroutine other: return other.done;
 				case WWW www: return www.isDone;
 				case AsyncOperation op: return op.isDone;
-				default: return true;
+				default: return Time.frameCount > c.frame; // null or an object: the next frame
 			}
 		}
 
@@ -133,6 +136,7 @@ namespace UnityEngine
 				object y = e.Current;
 				if (y is IEnumerator nested) { c.stack.Push(nested); continue; }
 				c.waitFor = y is WaitForSeconds w ? (object)(Time.time + w.seconds) : y;
+				c.frame = Time.frameCount + (inFrame ? 0 : 1);
 				return;
 			}
 			c.done = true;
