@@ -53,6 +53,7 @@ static class Program
 			case "touch": Touch(w[1], F(w[2]), F(w[3]), w.Length > 4 ? int.Parse(w[4]) : 0); return;
 			case "tap": Touch("began", F(w[1]), F(w[2]), 0); Touch("ended", F(w[1]), F(w[2]), 0); return;
 			case "track": AndroidHost.TargetInView = w[1] == "on"; return;
+			case "fullscreen": AndroidHost.VideoFullScreen = w[1] == "on"; return;
 			case "gyro": Input.gyro.attitude = new Quaternion(F(w[1]), F(w[2]), F(w[3]), F(w[4])); return;
 			case "pause": Player.ApplicationPause(true); return;
 			case "resume": Player.ApplicationPause(false); return;

@@ -19,6 +19,9 @@ namespace UnityEngine
         public static readonly List<string> Calls = new List<string>();
         // The device sees the target (player command "track on|off").
         public static bool TargetInView;
+        // The app lets a video play full screen (player command "fullscreen on|off"; it does not
+        // while it records the screen).
+        public static bool VideoFullScreen = true;
         // The pose the tracker reports while tracking: the camera 400 units above the centre of a
         // 320x213 target (the script subtracts half the theme size), looking down on it.
         public static float[] PosePosition = { 160f, 400f, 106.5f };
@@ -115,7 +118,7 @@ namespace UnityEngine
             {
                 case "ISARHasGyroscope": return "1";
                 case "ISARIsOfflineRecognitionType": return false;
-                case "ISARIsVideoAllowFullScreen": return true;
+                case "ISARIsVideoAllowFullScreen": return AndroidHost.VideoFullScreen;
                 case "ISARAndroidVersion": return "28";
             }
             return Drawings.ContainsKey(method) ? Draw(Drawings[method], args) : null;
