@@ -138,6 +138,18 @@ public static class ISARStart
         ancherEffect.AddComponent<FrameAnimControl>();
         Register("Prefad/ancherEffect", ancherEffect);
 
+        // An example model, for a model bundle to list: "hsani" in its name marks an animated
+        // model (ISARWidgetDerivedManager); clips ani_0 and ani_1; one material, "body".
+        GameObject model = Look(Prefab("hsani_box"));
+        model.GetComponent<MeshRenderer>().sharedMaterial.name = "body";
+        model.AddComponent<BoxCollider>();
+        Animation modelAnimation = model.AddComponent<Animation>();
+        for (int i = 0; i < 2; i++)
+        {
+            modelAnimation.AddClip(new AnimationClip(), "ani_" + i);
+        }
+        Register("hsani_box", model);
+
         RegisterRedPacketGame();
 
         foreach (string weatherName in weatherNames)
