@@ -484,7 +484,7 @@ public abstract class ISARPageManager : MonoBehaviour
 				GameObject widgetObj = widgetsArray[i];
 				if(widgetObj != null){
 					ISARWidgetManager widgetManager=widgetObj.GetComponent<ISARWidgetManager> ();
-					if(widgetManager && widgetManager.widget.isInitialized && widgetManager.isDisappearAnimationsPlaying){
+					if(widgetManager && (widgetManager.widget.isInitialized && widgetManager.isDisappearAnimationsPlaying || widgetObj.activeSelf)){
 						playComplete = false;
 						break;
 					}
