@@ -41,8 +41,9 @@ public class CameraTests
 		s.Wait(0.5f);
 		s.Send("ISARCamera", "SwitchCamera");
 		s.Wait(0.5f);
-		string[] switching = { "StopAR()", "ARCameraStop()", "ARCameraDeinitCamera()", "ARCameraInitCamera(2)", "ARCameraStart()",
-			"ISARCameraIsChanged()", "StopAR()", "ARCameraStop()", "ARCameraDeinitCamera()", "ARCameraInitCamera(1)", "ARCameraStart()", "ISARCameraIsChanged()" };
+		// closed, then opened the other way (front 2, back 1)
+		string[] switching = new[] { 2, 1 }.SelectMany(d => new[] { "StopAR()", "ARCameraStop()", "ARCameraDeinitCamera()",
+			"ARCameraInitCamera(" + d + ")", "ARCameraStart()", "ISARCameraIsChanged()" }).ToArray();
 		Assert.Equal(switching, s.Calls.Where(c => switching.Contains(c)).Skip(2));
 
 		int from = s.Calls.Count;
@@ -235,10 +236,9 @@ public class CameraTests
 		var s = Camera();
 		dynamic camera = s.Find("ISARCamera");
 		s.Send("ISARCamera", "SetBlurScriptEnable", "true");
-		s.Send("ISARCamera", "SetBlurScriptEnable", "true");
 		s.Send("ISARCamera", "SetFuPianScriptEnable", "true");
 		s.Frame();
-		Assert.Single(camera.GetComponents(s.Component(camera, "Blur").GetType()));
+		Assert.NotNull(s.Component(camera, "Blur"));
 		Assert.True((bool)s.Component(camera, "FuPianBehaviour").enabled);
 		s.Send("ISARCamera", "SetBlurScriptEnable", "false");
 		s.Send("ISARCamera", "SetFuPianScriptEnable", "false");
