@@ -184,10 +184,10 @@ public class CameraTests
 		// a swipe turns the page unless paging is off
 		dynamic manager = s.Component(s.Find("ARTheme(Clone)"), "ISARThemeDerivedManager");
 		s.Send("ISARCamera", "SetIsSupportPaging", "false");
-		Swipe(s, 300f);
+		s.Swipe(300f);
 		Assert.Equal(0, (int)manager.currentPage);
 		s.Send("ISARCamera", "SetIsSupportPaging", "true");
-		Swipe(s, 300f);
+		s.Swipe(300f);
 		Assert.Equal(1, (int)manager.currentPage);
 		Assert.Empty(s.Errors);
 
@@ -259,14 +259,5 @@ public class CameraTests
 		Assert.Equal("VideoMaterial", (string)renderer.material.shader.name);
 		Assert.Same(texture, renderer.material.mainTexture);
 		Assert.Empty(s.Errors);
-	}
-
-	static void Swipe(Session s, float dy)
-	{
-		s.Touch("began", 360f, 640f);
-		s.Touch("moved", 360f, 640f + dy / 2);
-		s.Touch("moved", 360f, 640f + dy);
-		s.Touch("ended", 360f, 640f + dy);
-		s.Wait(1f);
 	}
 }

@@ -64,14 +64,14 @@ public class PagingTests
 			Assert.True((bool)widget.activeSelf, (string)widget.name);
 
 		// a swipe up over more than a fifth of the screen height turns to the next page
-		Swipe(s, 300f);
+		s.Swipe(300f);
 		Assert.Equal(1, (int)theme.currentPage);
-		Swipe(s, -300f);
+		s.Swipe(-300f);
 		Assert.Equal(0, (int)theme.currentPage);
-		Swipe(s, 200f);
+		s.Swipe(200f);
 		Assert.Equal(0, (int)theme.currentPage);
 		s.Send("ARTheme(Clone)", "SetMovePageState", "false");
-		Swipe(s, 300f);
+		s.Swipe(300f);
 		Assert.Equal(0, (int)theme.currentPage);
 		Assert.Empty(s.Errors);
 	}
@@ -173,14 +173,5 @@ public class PagingTests
 		action();
 		s.Wait(1f);
 		return s.Calls.Skip(from).Where(c => c.Contains("Music(") || c.Contains("Video(") || c.StartsWith("ISARUnityPaused")).ToArray();
-	}
-
-	static void Swipe(Session s, float dy)
-	{
-		s.Touch("began", 360f, 640f);
-		s.Touch("moved", 360f, 640f + dy / 2);
-		s.Touch("moved", 360f, 640f + dy);
-		s.Touch("ended", 360f, 640f + dy);
-		s.Wait(1f);
 	}
 }

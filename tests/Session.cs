@@ -77,6 +77,15 @@ public sealed class Session
 		Frame();
 	}
 	public void Tap(float x, float y) { Touch("began", x, y); Touch("ended", x, y); }
+	/// <summary>One finger up (dy &gt; 0) or down the middle of the screen, then a second of frames.</summary>
+	public void Swipe(float dy)
+	{
+		Touch("began", 360f, 640f);
+		Touch("moved", 360f, 640f + dy / 2);
+		Touch("moved", 360f, 640f + dy);
+		Touch("ended", 360f, 640f + dy);
+		Wait(1f);
+	}
 
 	/// <summary>GameObject.Find, as a dynamic object (null when none).</summary>
 	public dynamic Find(string name) { return Call(unity, "UnityEngine.GameObject", "Find", name); }
