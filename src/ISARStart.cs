@@ -206,6 +206,8 @@ public static class ISARStart
         background.transform.localRotation = Quaternion.Euler(-90f, 0f, 0f);
         background.transform.localScale = new Vector3(size, 1f, size);
         Flat(background, false).AddComponent<CameraPlaneBehaviour>();
+        // The negative effect swaps the camera image's material ("VideoMaterial" when off).
+        background.AddComponent<PuPianEffectBehaviour>();
         Flat(Child(background, "Plane"), false);
 
         // Scanning effect: ISARCameraEffectBehaviour shows or hides its children ("Sphere" is a

@@ -246,16 +246,14 @@ public class CameraTests
 		Assert.Null(s.Component(camera, "Blur"));
 		Assert.Null(s.Component(camera, "FuPianBehaviour"));
 
-		// a picture with the negative effect: its texture goes over to the effect material and back
-		dynamic picture = s.New("Picture", "UnityEngine.MeshRenderer", "PuPianEffectBehaviour");
-		dynamic renderer = s.Component(picture, "UnityEngine.Renderer");
+		// the camera image with the negative effect: its texture goes over to the effect material and back
+		dynamic renderer = s.Component(s.Find("CameraBackground"), "UnityEngine.Renderer");
 		dynamic texture = s.Load("RedPacketImage");
-		s.Frame();
 		renderer.material.mainTexture = texture;
-		picture.SendMessage("SetFuPianEffectEnable", "true");
+		s.Send("CameraBackground", "SetFuPianEffectEnable", "true");
 		Assert.Equal("Custom/FuPian", (string)renderer.material.shader.name);
 		Assert.Same(texture, renderer.material.mainTexture);
-		picture.SendMessage("SetFuPianEffectEnable", "false");
+		s.Send("CameraBackground", "SetFuPianEffectEnable", "false");
 		Assert.Equal("VideoMaterial", (string)renderer.material.shader.name);
 		Assert.Same(texture, renderer.material.mainTexture);
 		Assert.Empty(s.Errors);
