@@ -15,9 +15,6 @@ namespace UnityEngine
 		public static float time;
 		public static float deltaTime;
 		public static int frameCount;
-		public static float timeScale = 1f;
-		public static float realtimeSinceStartup { get { return time; } }
-		public static float unscaledDeltaTime { get { return deltaTime; } }
 	}
 
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
@@ -36,7 +33,6 @@ namespace UnityEngine
 		public bool enabled;
 		public Quaternion attitude = Quaternion.identity;
 		public Vector3 gravity = new Vector3(0f, -1f, 0f);
-		public Vector3 rotationRate;
 	}
 
 	/// <summary>Touch, mouse and gyro state that the host sets for the next frame(s).</summary>
@@ -46,7 +42,6 @@ namespace UnityEngine
 		static Touch[] frameTouches = new Touch[0];
 		static GameObject mouseDownObject;
 		public static Gyroscope gyro = new Gyroscope();
-		public static bool multiTouchEnabled = true;
 
 		/// <summary>Host: finger state for the next frame (a Began/Ended is seen for one frame; Moved
 		/// becomes Stationary after it).</summary>
@@ -90,9 +85,6 @@ namespace UnityEngine
 		public static Touch[] touches { get { return (Touch[])frameTouches.Clone(); } }
 		public static Touch GetTouch(int i) { return frameTouches[i]; }
 		public static Vector3 mousePosition { get { return frameTouches.Length > 0 ? (Vector3)frameTouches[0].position : Vector3.zero; } }
-		public static bool GetMouseButton(int b) { return b == 0 && frameTouches.Length > 0; }
-		public static bool GetMouseButtonDown(int b) { return b == 0 && frameTouches.Length > 0 && frameTouches[0].phase == TouchPhase.Began; }
-		public static bool GetMouseButtonUp(int b) { return b == 0 && frameTouches.Length > 0 && frameTouches[0].phase == TouchPhase.Ended; }
 		public static float GetAxis(string axis)
 		{
 			if (frameTouches.Length == 0) return 0f;
@@ -107,7 +99,6 @@ namespace UnityEngine
 		public static int width = 720;
 		public static int height = 1280;
 		public static int sleepTimeout;
-		public static float dpi = 320f;
 		public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
 		public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; }
 	}
@@ -118,7 +109,6 @@ namespace UnityEngine
 	{
 		public static string persistentDataPath = Path.Combine(Path.GetTempPath(), "isar-data");
 		public static int targetFrameRate = -1;
-		public static bool isPlaying = true;
 		public static AsyncOperation RequestUserAuthorization(UserAuthorization mode) { return new AsyncOperation(); }
 		public static bool HasUserAuthorization(UserAuthorization mode) { return true; }
 	}
@@ -130,7 +120,6 @@ namespace UnityEngine
 		public static void LogWarning(object message) { Console.Error.WriteLine("warning: " + message); }
 		public static void LogError(object message) { Console.Error.WriteLine("error: " + message); }
 		public static void LogError(object message, Object context) { LogError(message); }
-		public static void LogException(Exception e) { LogError(e); }
 	}
 
 	/// <summary>Prefabs and assets registered by name (Resources.Load and AssetBundle.LoadAsset find them).</summary>
@@ -190,7 +179,6 @@ namespace UnityEngine
 		public static AssetBundle LoadFromFile(string path) { return File.Exists(path) ? FromBytes(File.ReadAllBytes(path)) : null; }
 
 		public bool Contains(string name) { return assets.ContainsKey(name); }
-		public string[] GetAllAssetNames() { return names.ToArray(); }
 		public Object mainAsset { get { return names.Count > 0 ? LoadAsset(names[0]) : null; } }
 		public Object LoadAsset(string name) { return LoadAsset(name, typeof(Object)); }
 		public T LoadAsset<T>(string name) where T : Object { return LoadAsset(name, typeof(T)) as T; }
@@ -239,7 +227,6 @@ namespace UnityEngine
 		public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url); }
 
 		public bool isDone { get { return task == null || task.IsCompleted; } }
-		public float progress { get { return isDone ? 1f : 0f; } }
 		public string error
 		{
 			get

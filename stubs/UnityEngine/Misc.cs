@@ -12,18 +12,13 @@ namespace UnityEngine
 		public AudioClip clip;
 		public bool playOnAwake = true;
 		public bool loop;
-		public bool mute;
-		public float volume = 1f;
 		public bool isPlaying { get; private set; }
 		public void Play() { isPlaying = clip != null; }
-		public void PlayOneShot(AudioClip c) { }
 		public void Stop() { isPlaying = false; }
-		public void Pause() { isPlaying = false; }
 	}
 	public static partial class AudioListener
 	{
 		public static bool pause;
-		public static float volume = 1f;
 	}
 
 	public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
@@ -57,7 +52,6 @@ namespace UnityEngine
 		public bool Play(string name) { if (GetClip(name) == null) return false; playing = name; return true; }
 		public bool IsPlaying(string name) { return playing == name; }
 		public void Stop() { playing = null; }
-		public void Stop(string name) { if (playing == name) playing = null; }
 		public IEnumerator GetEnumerator() { return states.GetEnumerator(); }
 	}
 
@@ -68,7 +62,6 @@ namespace UnityEngine
 		public LightType type = LightType.Directional;
 		public Texture cookie;
 		public float intensity = 1f;
-		public float range = 10f;
 	}
 
 	public partial class ParticleSystem : Component
@@ -78,23 +71,21 @@ namespace UnityEngine
 		public bool isPlaying { get; private set; } = true;
 		public void Play() { isPlaying = true; }
 		public void Stop() { isPlaying = false; }
-		public void Clear() { }
 	}
 
 	public partial class RectTransform : Transform
 	{
 		public Vector2 sizeDelta;
-		public Vector2 anchoredPosition;
 	}
 }
 
 namespace UnityEngine.UI
 {
 	public partial class Graphic : Behaviour { public Color color = Color.white; }
-	public partial class Text : Graphic { public string text = ""; public int fontSize = 14; }
-	public partial class Image : Graphic { public Sprite sprite; public float fillAmount = 1f; }
+	public partial class Text : Graphic { public string text = ""; }
+	public partial class Image : Graphic { public Sprite sprite; }
+	public partial class Button : Behaviour { }
 	public partial class RawImage : Graphic { public Texture texture; }
-	public partial class Button : Behaviour { public bool interactable = true; }
 	public partial class GraphicRaycaster : Behaviour
 	{
 		public void Raycast(EventSystems.PointerEventData data, System.Collections.Generic.List<EventSystems.RaycastResult> results) { }
@@ -104,8 +95,7 @@ namespace UnityEngine.UI
 namespace UnityEngine
 {
 	public partial class Sprite : Object { public Texture2D texture; }
-	public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
-	public partial class Canvas : Behaviour { public RenderMode renderMode; public Camera worldCamera; }
+	public partial class Canvas : Behaviour { }
 }
 
 namespace UnityEngine.EventSystems

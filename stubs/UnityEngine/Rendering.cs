@@ -36,7 +36,6 @@ namespace UnityEngine
 			get { return projection ?? Matrix4x4.Perspective(fieldOfView, aspect, nearClipPlane, farClipPlane); }
 			set { projection = value; }
 		}
-		public void ResetProjectionMatrix() { projection = null; }
 		public Matrix4x4 worldToCameraMatrix
 		{
 			get { return Matrix4x4.Scale(new Vector3(1f, 1f, -1f)) * transform.worldToLocalMatrix; }
@@ -71,7 +70,6 @@ namespace UnityEngine
 			Vector3 v = WorldToViewportPoint(p);
 			return new Vector3(v.x * Screen.width, v.y * Screen.height, v.z);
 		}
-		public void Render() { }
 	}
 
 	public static partial class GeometryUtility
@@ -108,7 +106,6 @@ namespace UnityEngine
 		public void SetInt(string name, int v) { props[name] = (float)v; }
 		public void SetColor(string name, Color v) { props[name] = v; }
 		public Color GetColor(string name) { return Get(name, Color.white); }
-		public void SetVector(string name, Vector4 v) { props[name] = v; }
 		public void SetTexture(string name, Texture t) { props[name] = t; }
 		public Texture GetTexture(string name) { return Get<Texture>(name, null); }
 		public void SetTextureOffset(string name, Vector2 v) { props[name + "_ST_offset"] = v; }
@@ -130,7 +127,6 @@ namespace UnityEngine
 		public virtual int height { get; set; }
 		public FilterMode filterMode = FilterMode.Bilinear;
 		public TextureWrapMode wrapMode;
-		public int anisoLevel;
 		public int GetNativeTextureID() { return nativeId; }
 		public IntPtr GetNativeTexturePtr() { return new IntPtr(nativeId); }
 	}
@@ -194,7 +190,6 @@ namespace UnityEngine
 		public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = false) { }
 		public void Apply() { }
 		public void Apply(bool updateMipmaps) { }
-		public bool Resize(int w, int h) { width = w; height = h; pixels = new byte[w * h * 4]; return true; }
 	}
 
 	public partial class RenderTexture : Texture
@@ -205,20 +200,16 @@ namespace UnityEngine
 		public static RenderTexture GetTemporary(int w, int h, int depth) { return new RenderTexture(w, h, depth); }
 		public static RenderTexture GetTemporary(int w, int h, int depth, RenderTextureFormat f) { return new RenderTexture(w, h, depth); }
 		public static void ReleaseTemporary(RenderTexture t) { }
-		public bool Create() { return true; }
-		public void Release() { }
 	}
 	public static partial class Graphics
 	{
 		public static void Blit(Texture source, RenderTexture dest) { }
 		public static void Blit(Texture source, RenderTexture dest, Material mat) { }
-		public static void Blit(Texture source, RenderTexture dest, Material mat, int pass) { }
 	}
 	public static partial class GL
 	{
 		public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor) { }
 		public static void InvalidateState() { }
-		public static void IssuePluginEvent(int eventId) { }
 	}
 	public static partial class GUI
 	{
@@ -227,8 +218,6 @@ namespace UnityEngine
 	public static partial class SystemInfo
 	{
 		public static bool supportsImageEffects = true;
-		public static bool supportsRenderTextures = true;
-		public static string deviceModel = "stand-in";
 	}
 
 	public partial class Mesh : Object
@@ -250,7 +239,6 @@ namespace UnityEngine
 		public bool enabled { get { return isEnabled; } set { isEnabled = value; } }
 		public bool receiveShadows = true;
 		public bool useLightProbes = true;
-		public int sortingOrder;
 		public Rendering.ShadowCastingMode shadowCastingMode = Rendering.ShadowCastingMode.On;
 
 		public Material sharedMaterial
@@ -296,7 +284,6 @@ namespace UnityEngine
 	public partial class SkinnedMeshRenderer : Renderer { }
 	public partial class SpriteRenderer : Renderer { public Color color = Color.white; }
 	public partial class ParticleSystemRenderer : Renderer { }
-	public partial class LineRenderer : Renderer { }
 
 	public partial class Collider : Component
 	{
@@ -343,7 +330,6 @@ namespace UnityEngine
 		internal override Vector3 LocalSize { get { return size; } }
 	}
 	public partial class MeshCollider : Collider { }
-	public partial class SphereCollider : Collider { public float radius = 0.5f; }
 
 	public struct RaycastHit
 	{
