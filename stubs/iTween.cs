@@ -28,7 +28,7 @@ public class iTween : MonoBehaviour
 	static readonly List<iTween> live = new List<iTween>();
 
 	string type;   // move, rotate, scale, punch, color, value
-	bool by;       // amounts relative to the start (MoveBy, RotateBy, ScaleBy, PunchScale)
+	bool by;       // amounts relative to the start (RotateBy, ScaleBy, PunchScale)
 	Hashtable args;
 	string tweenName;
 	EaseType easeType;
@@ -52,7 +52,6 @@ public class iTween : MonoBehaviour
 	}
 
 	public static void MoveTo(GameObject target, Hashtable args) { Launch(target, args, "move", false); }
-	public static void MoveBy(GameObject target, Hashtable args) { Launch(target, args, "move", true); }
 	public static void RotateTo(GameObject target, Hashtable args) { Launch(target, args, "rotate", false); }
 	// amount is in full turns: 1 = 360 degrees
 	public static void RotateBy(GameObject target, Hashtable args) { Launch(target, args, "rotate", true); }

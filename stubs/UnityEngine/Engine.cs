@@ -25,7 +25,6 @@ namespace UnityEngine
 		public Vector2 position;
 		public Vector2 deltaPosition;
 		public float deltaTime;
-		public int tapCount;
 	}
 
 	public partial class Gyroscope
@@ -48,7 +47,7 @@ namespace UnityEngine
 		public static void SetTouch(int fingerId, TouchPhase phase, Vector2 position)
 		{
 			Vector2 delta = current.TryGetValue(fingerId, out var old) && phase != TouchPhase.Began ? position - old.position : Vector2.zero;
-			current[fingerId] = new Touch { fingerId = fingerId, phase = phase, position = position, deltaPosition = delta, tapCount = 1 };
+			current[fingerId] = new Touch { fingerId = fingerId, phase = phase, position = position, deltaPosition = delta };
 		}
 		internal static void Reset() { current.Clear(); frameTouches = new Touch[0]; mouseDownObject = null; gyro = new Gyroscope(); }
 		internal static void BeginFrame()
@@ -60,7 +59,7 @@ namespace UnityEngine
 			foreach (var t in frameTouches)
 			{
 				if (t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled) current.Remove(t.fingerId);
-				else current[t.fingerId] = new Touch { fingerId = t.fingerId, phase = TouchPhase.Stationary, position = t.position, tapCount = 1 };
+				else current[t.fingerId] = new Touch { fingerId = t.fingerId, phase = TouchPhase.Stationary, position = t.position };
 			}
 		}
 		/// <summary>OnMouseDown/OnMouseUp on the collider under the first finger, as Unity sends them.</summary>
@@ -102,7 +101,6 @@ namespace UnityEngine
 		public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
 		public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; }
 	}
-	public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
 
 	public enum UserAuthorization { WebCam = 1, Microphone = 2 }
 	public static partial class Application
@@ -117,7 +115,6 @@ namespace UnityEngine
 	{
 		public static void Log(object message) { Console.Error.WriteLine(message); }
 		public static void Log(object message, Object context) { Log(message); }
-		public static void LogWarning(object message) { Console.Error.WriteLine("warning: " + message); }
 		public static void LogError(object message) { Console.Error.WriteLine("error: " + message); }
 		public static void LogError(object message, Object context) { LogError(message); }
 	}
@@ -152,7 +149,6 @@ namespace UnityEngine
 	public sealed class AssetBundleRequest : AsyncOperation
 	{
 		public Object asset;
-		public Object[] allAssets { get { return new[] { asset }; } }
 	}
 
 	/// <summary>A bundle file lists one asset a line: a name, or "name=text" for a text asset.
@@ -176,7 +172,6 @@ namespace UnityEngine
 			}
 			return b;
 		}
-		public static AssetBundle LoadFromFile(string path) { return File.Exists(path) ? FromBytes(File.ReadAllBytes(path)) : null; }
 
 		public bool Contains(string name) { return assets.ContainsKey(name); }
 		public Object mainAsset { get { return names.Count > 0 ? LoadAsset(names[0]) : null; } }

@@ -50,7 +50,6 @@ namespace UnityEngine
 		public AnimationState this[string name] { get { return states.FirstOrDefault(s => s.name == name); } }
 		public bool Play() { return clip != null && Play(clip.name); }
 		public bool Play(string name) { if (GetClip(name) == null) return false; playing = name; return true; }
-		public bool IsPlaying(string name) { return playing == name; }
 		public void Stop() { playing = null; }
 		public IEnumerator GetEnumerator() { return states.GetEnumerator(); }
 	}
@@ -83,7 +82,7 @@ namespace UnityEngine.UI
 {
 	public partial class Graphic : Behaviour { public Color color = Color.white; }
 	public partial class Text : Graphic { public string text = ""; }
-	public partial class Image : Graphic { public Sprite sprite; }
+	public partial class Image : Graphic { }
 	public partial class Button : Behaviour { }
 	public partial class RawImage : Graphic { public Texture texture; }
 	public partial class GraphicRaycaster : Behaviour

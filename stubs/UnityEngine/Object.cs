@@ -174,7 +174,6 @@ namespace UnityEngine
 			return null;
 		}
 		public static GameObject FindWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
-		public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
 		public static GameObject[] FindGameObjectsWithTag(string tag)
 		{
 			return scene.Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
@@ -228,7 +227,6 @@ namespace UnityEngine
 				if (this is MonoBehaviour b && gameObject.live && b.awoken) b.Message(value ? "OnEnable" : "OnDisable");
 			}
 		}
-		public bool isActiveAndEnabled { get { return isEnabled && gameObject.activeInHierarchy; } }
 	}
 
 	/// <summary>Scripts: lifecycle and named messages reached by reflection (private ones too), coroutines, Invoke.</summary>

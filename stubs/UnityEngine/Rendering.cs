@@ -8,20 +8,12 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
 
 	public partial class Camera : Behaviour
 	{
 		public float fieldOfView = 60f;
 		public float nearClipPlane = 0.3f;
 		public float farClipPlane = 1000f;
-		public float depth;
-		public int cullingMask = -1;
-		public bool orthographic;
-		public float orthographicSize = 5f;
-		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
-		public Color backgroundColor = Color.black;
-		public RenderTexture targetTexture;
 		Matrix4x4? projection;
 
 		public static Camera main
@@ -29,8 +21,6 @@ namespace UnityEngine
 			get { var g = GameObject.FindWithTag("MainCamera"); return g == null ? null : g.GetComponent<Camera>(); }
 		}
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
-		public int pixelWidth { get { return Screen.width; } }
-		public int pixelHeight { get { return Screen.height; } }
 		public Matrix4x4 projectionMatrix
 		{
 			get { return projection ?? Matrix4x4.Perspective(fieldOfView, aspect, nearClipPlane, farClipPlane); }
@@ -90,7 +80,6 @@ namespace UnityEngine
 	{
 		readonly Dictionary<string, object> props = new Dictionary<string, object>();
 		public Shader shader;
-		public int renderQueue = 2000;
 		public Material(Shader shader) { this.shader = shader; name = shader == null ? "" : shader.name; }
 		public Material(Material source) { shader = source.shader; name = source.name; props = new Dictionary<string, object>(source.props); }
 		public Material(string contents) { shader = Shader.Find(contents); }
@@ -98,12 +87,8 @@ namespace UnityEngine
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
-		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
 		T Get<T>(string key, T fallback) { return props.TryGetValue(key, out var v) && v is T t ? t : fallback; }
-		public bool HasProperty(string name) { return props.ContainsKey(name) || name == "_Color" || name == "_MainTex"; }
 		public void SetFloat(string name, float v) { props[name] = v; }
-		public float GetFloat(string name) { return Get(name, 0f); }
-		public void SetInt(string name, int v) { props[name] = (float)v; }
 		public void SetColor(string name, Color v) { props[name] = v; }
 		public Color GetColor(string name) { return Get(name, Color.white); }
 		public void SetTexture(string name, Texture t) { props[name] = t; }
@@ -128,7 +113,6 @@ namespace UnityEngine
 		public FilterMode filterMode = FilterMode.Bilinear;
 		public TextureWrapMode wrapMode;
 		public int GetNativeTextureID() { return nativeId; }
-		public IntPtr GetNativeTexturePtr() { return new IntPtr(nativeId); }
 	}
 
 	/// <summary>Size and RGBA pixels; LoadImage decodes with StbImageSharp, EncodeTo* encode with StbImageWriteSharp.</summary>
@@ -143,10 +127,6 @@ namespace UnityEngine
 			pixels = new byte[width * height * 4];
 		}
 		public IntPtr externalTexture { get; private set; }
-		public static Texture2D CreateExternalTexture(int w, int h, TextureFormat f, bool mip, bool linear, IntPtr native)
-		{
-			return new Texture2D(w, h, f, mip) { externalTexture = native };
-		}
 		public void UpdateExternalTexture(IntPtr native) { externalTexture = native; }
 
 		public bool LoadImage(byte[] data)
@@ -227,7 +207,6 @@ namespace UnityEngine
 	public partial class MeshFilter : Component
 	{
 		public Mesh mesh = new Mesh();
-		public Mesh sharedMesh { get { return mesh; } set { mesh = value; } }
 	}
 
 	/// <summary>A renderer's bounds are its mesh's bounds (a unit box) in world space.</summary>
@@ -288,7 +267,6 @@ namespace UnityEngine
 	public partial class Collider : Component
 	{
 		public bool enabled = true;
-		public bool isTrigger;
 		internal virtual Vector3 LocalCenter { get { return Vector3.zero; } }
 		internal virtual Vector3 LocalSize { get { return Vector3.one; } }
 		public Bounds bounds { get { return Physics.WorldBounds(transform, LocalCenter, LocalSize); } }
@@ -381,7 +359,6 @@ namespace UnityEngine
 			if (!names.Contains(name)) { while (names.Count < 8) names.Add(""); names.Add(name); }
 			return names.IndexOf(name);
 		}
-		public static int GetMask(params string[] layers) { return layers.Aggregate(0, (m, l) => m | 1 << NameToLayer(l)); }
 	}
 }
 
