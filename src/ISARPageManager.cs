@@ -388,6 +388,8 @@ public abstract class ISARPageManager : MonoBehaviour
 				ISARWidgetManager widgetManager=widgetObj.GetComponent<ISARWidgetManager> ();
 				if(widgetManager){
 					widgetManager.PlayAppearAnimation();					
+					if(widgetManager.widget.widgetActionType == ActionType.WATCH_COMPONENT)
+						ISARThemeDerivedManager.Instance.StartCoroutine("DelayLoadShowWatchComponent", widgetManager.widget);
 				}
 			}
 		}
