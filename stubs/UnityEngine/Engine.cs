@@ -49,7 +49,6 @@ namespace UnityEngine
 			Vector2 delta = current.TryGetValue(fingerId, out var old) && phase != TouchPhase.Began ? position - old.position : Vector2.zero;
 			current[fingerId] = new Touch { fingerId = fingerId, phase = phase, position = position, deltaPosition = delta };
 		}
-		internal static void Reset() { current.Clear(); frameTouches = new Touch[0]; mouseDownObject = null; gyro = new Gyroscope(); }
 		internal static void BeginFrame()
 		{
 			frameTouches = current.Values.OrderBy(t => t.fingerId).Select(t => { t.deltaTime = Time.deltaTime; return t; }).ToArray();

@@ -17,7 +17,6 @@ namespace UnityEngine
 		static readonly List<(Object obj, float time)> destroys = new List<(Object, float)>();
 		class Invocation { public MonoBehaviour owner; public string method; public float time, rate; }
 		static readonly List<Invocation> invokes = new List<Invocation>();
-		static readonly List<Coroutine> endOfFrame = new List<Coroutine>();
 
 		/// <summary>Unhandled script exceptions seen so far (Unity logs them and goes on).</summary>
 		public static readonly List<Exception> Errors = new List<Exception>();
@@ -74,15 +73,6 @@ namespace UnityEngine
 		{
 			foreach (var b in behaviours.ToList().Where(b => !b.destroyed && b.awoken && b.gameObject.live))
 				b.Message("OnApplicationPause", paused, true);
-		}
-
-		/// <summary>Empties the scene and the registries: a fresh start for the next load.</summary>
-		public static void Reset()
-		{
-			foreach (var g in GameObject.scene.ToList()) { g.destroyed = true; foreach (var c in g.components) c.destroyed = true; }
-			GameObject.scene.Clear(); behaviours.Clear(); coroutines.Clear(); destroys.Clear(); invokes.Clear(); endOfFrame.Clear();
-			Resources.registry.Clear(); Errors.Clear();
-			Time.time = 0f; Time.frameCount = 0; Input.Reset();
 		}
 
 		// ---- coroutines ----
