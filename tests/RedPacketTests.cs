@@ -92,6 +92,24 @@ public class RedPacketTests
 	}
 
 	[Fact]
+	public void DestroyingTheThemeDuringAGameEndsTheGameAndRemovesItsObjects()
+	{
+		var s = Open("StartThemeFromSearch", "320&213&demo&0", Theme);
+		s.Send("RedPacketWidget(Clone)", "LoadGame", "file://" + Path.Combine(Dir, "game.bundle"));
+		s.Wait(4f);
+		Assert.Equal(1, Count(s, "ISARRedPacketStarted()"));
+		dynamic[] game = { s.Find("GoldGamePrefad(Clone)"), s.Find("CirclePrefad(Clone)"), s.Find("zhezhaoObj(Clone)") };
+		s.Send("ISARCamera", "DestroyARTheme", "1");
+		s.Wait(1f);
+		int calls = Count(s, "ISARRedPacket");
+		s.Wait(2f);
+		Assert.Equal(calls, Count(s, "ISARRedPacket"));
+		foreach (dynamic go in game) Assert.False(s.Alive(go));
+		Assert.Equal(1, s.Count("ISARDestroyThemeOk(1)"));
+		Assert.Empty(s.Errors);
+	}
+
+	[Fact]
 	public void OutsideARTheGameIsOnlyAskedForAndCashTypeZeroSplitsTheCashEvenly()
 	{
 		var s = Open("StartThemeFromOther", "320&213&demo", Theme);

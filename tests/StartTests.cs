@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 public class StartTests
@@ -65,6 +66,19 @@ public class ThemeStartTests
 		Assert.True(s.Calls.IndexOf("ISARThemeStatus(4)") > init);
 		Assert.True(s.Alive(s.Find("ARTheme(Clone)")));
 		Assert.Equal(loadingEffect, s.Alive(s.Find("LoadEffect(Clone)")));
+		Assert.Empty(s.Errors);
+	}
+
+	[Fact]
+	public void ACacheStartOverARunningThemeReplacesIt()
+	{
+		var s = Started("StartThemeFromOther", "280&190&poster7");
+		int before = s.Calls.Count;
+		s.Send("ISARCamera", "StartThemeFromCache", "200&100&nova");
+		s.Wait(1.5f);
+		Assert.Equal(new[] { "ISARThemeStatus(0)", "ISARThemeStatus(3)", "ISARThemeStatus(4)" },
+			s.Calls.Skip(before).Where(c => c.StartsWith("ISARThemeStatus")));
+		Assert.True(s.Alive(s.Find("ARTheme(Clone)")));
 		Assert.Empty(s.Errors);
 	}
 

@@ -81,4 +81,19 @@ public class ThemeTests
 		Assert.Contains("MusicPlayerInit(" + Folder + "song.mp3, true)", calls);
 		Assert.Empty(s.Errors);
 	}
+
+	[Fact]
+	public void AModelThemeShowsItsModelAgainWhenLoadedASecondTime()
+	{
+		var s = StartDemoTheme();
+		s.Wait(4f);
+		Assert.True(s.Alive(s.Find("p1-model/robot(Clone)")));
+		s.Send("ISARCamera", "DestroyARTheme", "1");
+		s.Wait(1f);
+		s.Send("ISARCamera", "StartThemeFromSearch", "320&213&demo&1");
+		s.Wait(0.5f);
+		s.Send("ARTheme(Clone)", "LoadThemeData", File.ReadAllText(Session.TestData("theme/theme.json")));
+		s.Wait(4f);
+		Assert.True(s.Alive(s.Find("p1-model/robot(Clone)")));
+	}
 }

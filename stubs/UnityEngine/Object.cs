@@ -305,6 +305,7 @@ namespace UnityEngine
 		internal string methodName;
 		internal object waitFor;
 		internal int frame; // the frame it yielded in (a message between frames is in the next one)
+		internal long since; // when it began its wait
 		internal bool done;
 	}
 	public sealed class WaitForSeconds : YieldInstruction

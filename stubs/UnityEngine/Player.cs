@@ -108,7 +108,8 @@ namespace UnityEngine
 
 		static void StepCoroutines(bool endFrame)
 		{
-			foreach (var c in coroutines.ToList())
+			// waits that end in the same frame resume in the order they began
+			foreach (var c in coroutines.OrderBy(c => c.since).ToList())
 			{
 				if (c.done) continue;
 				if (c.owner.destroyed || !c.owner.gameObject.live && !c.owner.gameObject.isAsset) { c.done = true; coroutines.Remove(c); continue; }
@@ -116,6 +117,7 @@ namespace UnityEngine
 			}
 		}
 
+		static long waits;
 		static void Advance(Coroutine c)
 		{
 			while (c.stack.Count > 0)
@@ -130,6 +132,7 @@ namespace UnityEngine
 				if (y is IEnumerator nested) { c.stack.Push(nested); continue; }
 				c.waitFor = y is WaitForSeconds w ? (object)(Time.time + w.seconds) : y;
 				c.frame = Time.frameCount + (inFrame ? 0 : 1);
+				c.since = ++waits;
 				return;
 			}
 			c.done = true;
@@ -175,35 +178,37 @@ namespace UnityEngine
 		internal static void DestroyNow(Object o)
 		{
 			if (o is Transform t) o = t.gameObject;
+			if ((o as GameObject ?? (o as Component)?.gameObject)?.isAsset == true) { Debug.LogError("Destroying assets is not permitted: " + o.name); return; }
 			if (o is GameObject g)
 			{
 				if (g.transform.parent != null) g.transform.parent.children.Remove(g.transform);
-				foreach (var x in g.Hierarchy().ToList()) DestroyOne(x);
+				// every OnDestroy runs while the hierarchy's components can still be reached
+				var all = g.Hierarchy().ToList();
+				foreach (var c in all.SelectMany(x => x.components).ToList()) EndComponent(c);
+				foreach (var x in all)
+				{
+					foreach (var c in x.components) c.destroyed = true;
+					x.destroyed = true;
+					GameObject.scene.Remove(x);
+				}
 			}
 			else if (o is Component c)
 			{
 				EndComponent(c);
+				c.destroyed = true;
 				c.gameObject.components.Remove(c);
 			}
 			else o.destroyed = true;
 		}
-		static void DestroyOne(GameObject g)
-		{
-			foreach (var c in g.components.ToList()) EndComponent(c);
-			g.destroyed = true;
-			GameObject.scene.Remove(g);
-		}
 		static void EndComponent(Component c)
 		{
-			if (c is MonoBehaviour b)
+			if (c is MonoBehaviour b && behaviours.Remove(b))
 			{
 				if (b.awoken && b.enabled && b.gameObject.live) b.Message("OnDisable");
 				if (b.awoken) b.Message("OnDestroy");
-				behaviours.Remove(b);
 				StopCoroutines(b, x => true);
 				CancelInvoke(b, null);
 			}
-			c.destroyed = true;
 		}
 	}
 
