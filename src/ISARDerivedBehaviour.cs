@@ -154,7 +154,7 @@ public class ISARDerivedBehaviour : ISARBehaviour
                 || (ISARThemeDerivedManager.isSupportShowAndHideWithTrackingStatus_FromDiscovery && MyISARUnity.themeARModelFrom == ThemeARModel.AR_MODE_FROM_OTHER));
             if (isShowObjectWhenTrackLost 
                 && MyISARUnity.themeMode == ThemeMode.AR_MODE 
-                && MyISARUnity.trackingStatus == TrackingStatus.TRACKING)
+                && MyISARUnity.trackingStatus == TrackingStatus.LOST)
             {
                 if (ISARThemeDerivedManager.Instance)
                 {

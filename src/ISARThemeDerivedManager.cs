@@ -728,6 +728,7 @@ public class ISARThemeDerivedManager : ISARThemeManager
 			gameObject.transform.eulerAngles = MyISARUnity.picture_angle + new Vector3(0, ISARDerivedBehaviour.Instance.gameObject.transform.eulerAngles.y, 0);
 			gameObject.transform.position = new Vector3(0, 0, 0);
 		}
+		isChangeWithTrackingStatus = false;
 	}
 
 	public void ResetThemeFingerData()
@@ -748,6 +749,7 @@ public class ISARThemeDerivedManager : ISARThemeManager
 				this.transform.localEulerAngles = MyISARUnity.picture_angle;
 			}
 			this.transform.localPosition = new Vector3 (0, 0, 0);
+			isChangeWithTrackingStatus = false;
 		}
 		isDraging = false;
 	}

@@ -92,22 +92,33 @@ public class ThemeStartTests
 	}
 
 	[Fact]
-	public void TrackingShowsTheThemeAndLosingItHidesIt()
+	public void TrackingShowsTheThemeAndPlaysItsPlayersAndLosingItHidesAndPausesThemEveryTime()
 	{
 		// "&0": from a search, in AR mode (the theme follows the target); "&1" is the non-AR demo
-		var s = Started("StartThemeFromSearch", "320&213&demo&0");
-		dynamic theme = s.Find("ARTheme(Clone)");
+		var s = ThemeTests.StartDemoTheme("0");
+		s.Wait(3f);
+		dynamic theme = s.Find("ARTheme(Clone)").transform;
 		// a lost theme is moved far out of view (ThemeShowAndHide), a tracked one stands at the target
-		Assert.True(System.Math.Abs((float)theme.transform.localPosition.y) > 10000f);
+		Assert.True(System.Math.Abs((float)theme.localPosition.y) > 10000f);
 		s.Send("ISARCamera", "StartAR");
-		s.Track(true);
-		s.Wait(0.2f);
-		Assert.Equal("ISARARStatus(1)", s.Calls.FindLast(c => c.StartsWith("ISARARStatus")));
-		Assert.Equal(0f, (float)theme.transform.localPosition.y, 1);
-		s.Track(false);
-		s.Wait(0.2f);
-		Assert.Equal("ISARARStatus(0)", s.Calls.FindLast(c => c.StartsWith("ISARARStatus")));
-		Assert.True(System.Math.Abs((float)theme.transform.localPosition.y) > 10000f);
+		for (int cycle = 0; cycle < 3; cycle++)
+		{
+			int from = s.Calls.Count;
+			s.Track(true);
+			s.Wait(0.5f);
+			Assert.Equal("ISARARStatus(1)", s.Calls.FindLast(c => c.StartsWith("ISARARStatus")));
+			Assert.Equal(0f, (float)theme.localPosition.y, 1);
+			Assert.Equal(-4f, (float)s.Find("p1-music").transform.GetChild(0).localScale.z, 3); // appeared
+			Assert.Contains("PlayMusic()", s.Calls.Skip(from));
+			Assert.Contains("PlayVideo(false, 0)", s.Calls.Skip(from));
+			from = s.Calls.Count;
+			s.Track(false);
+			s.Wait(0.5f);
+			Assert.Equal("ISARARStatus(0)", s.Calls.FindLast(c => c.StartsWith("ISARARStatus")));
+			Assert.True(System.Math.Abs((float)theme.localPosition.y) > 10000f);
+			Assert.Contains("PauseMusic()", s.Calls.Skip(from));
+			Assert.Contains("PauseVideo()", s.Calls.Skip(from));
+		}
 	}
 
 	[Fact]

@@ -9,14 +9,14 @@ public class ThemeTests
 
 	// The app's steps for the demo theme (tests/data/theme): camera, save folder, file:// resource
 	// templates, the search's start, the theme data. Page 1 shows some 30 frames later.
-	internal static Session StartDemoTheme()
+	internal static Session StartDemoTheme(string mode = "1")
 	{
 		var s = new Session();
 		s.Send("ISARCamera", "ARRequestAndInitCamera");
 		s.Send("ISARCamera", "SetSaveDataPath", s.DataPath);
 		s.Send("ISARCamera", "SetResourcesServerURL", string.Join("[&]", Folder + "MD5.FORMAT", Folder + "MD5.FORMAT", Folder + "MD5.FORMAT", Folder));
 		s.Wait(1f);
-		s.Send("ISARCamera", "StartThemeFromSearch", "320&213&demo&1");
+		s.Send("ISARCamera", "StartThemeFromSearch", "320&213&demo&" + mode);
 		s.Wait(0.5f);
 		s.Send("ARTheme(Clone)", "LoadThemeData", File.ReadAllText(Session.TestData("theme/theme.json")));
 		return s;
