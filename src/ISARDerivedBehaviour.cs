@@ -268,7 +268,7 @@ public class ISARDerivedBehaviour : ISARBehaviour
     public void UpdateCameraRotateAround()
     {
         UpdateCameraPositionAndRotationNoAniamtion();
-        if (MyISARUnity.themeMode == ThemeMode.UnAR_MODE && MyISARUnity.arStatus > ARThemeStatus.STATUS_INIT)
+        if (MyISARUnity.themeMode == ThemeMode.UnAR_MODE && MyISARUnity.arStatus > ARThemeStatus.STATUS_UNINIT)
         {
             Vector3 rotate = MyISARUnity.themeRotate;
             if (rotate.x != 0)

@@ -929,7 +929,7 @@ public abstract class ISARThemeManager : MonoBehaviour
     #region --------Page Callback Function -------
     public void PageLoadCompleted(ISARPageManager pageManager)
     {
-        if (pageManager.pageIndex == 0) 
+        if (pageManager.pageIndex == 0 || pageManager.pageIndex == currentPage) 
         {
             //first page
             if (isPlayingPage == false)

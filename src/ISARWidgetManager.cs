@@ -543,7 +543,7 @@ public abstract class ISARWidgetManager : MonoBehaviour
 					widget.widgetObject.GetComponent<Renderer>().enabled = false;
 				}
 				
-				if(widget.widgetType == Widget_Type.IMAGE || widget.widgetType == Widget_Type.REDPACKET || widget.widgetType == Widget_Type.CUSTOM || widget.widgetType == Widget_Type.TEXTCONTROL || widget.widgetType == Widget_Type.CUSTOM_SHAPE || widget.widgetType == Widget_Type.MUSIC)
+				if(widget.widgetType == Widget_Type.IMAGE || widget.widgetType == Widget_Type.REDPACKET || widget.widgetType == Widget_Type.CUSTOM || widget.widgetType == Widget_Type.TEXTCONTROL || widget.widgetType == Widget_Type.CUSTOM_SHAPE || widget.widgetType == Widget_Type.MUSIC || widget.widgetType == Widget_Type.SEQUENCE)
 				{
 					if(widget.widgetTexture != null)
 					{

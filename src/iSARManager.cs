@@ -542,7 +542,7 @@ public abstract class ISARManager : MonoBehaviour {
             } else if (MyISARUnity.arplayMode == ARPlayMode.MODE_CACHE) {
                 ISARDerivedBehaviour.Instance.StartAR ();
                 DataSetLoadBehaviour.Instance.ActiveCacheDatasets (true);
-                StartCoroutine (DetectLocalDataset ());
+                StartCoroutine ("DetectLocalDataset");
             }
         }
     }
@@ -550,7 +550,7 @@ public abstract class ISARManager : MonoBehaviour {
     public void StopSearch() {
         ISARDerivedBehaviour.Instance.StopAR ();
         DataSetLoadBehaviour.Instance.ActiveCacheDatasets (false);
-        StopCoroutine (DetectLocalDataset ());
+        StopCoroutine ("DetectLocalDataset");
     }
 
     IEnumerator DetectLocalDataset() {

@@ -69,6 +69,11 @@ public class CameraTests
 
 		s.Send("ISARCamera", "SetCameraRotate", "10,20,30");
 		Assert.Equal("(10.0, 20.0, 30.0)", s.Static("MyISARUnity", "themeRotate").ToString());
+		// a non-AR theme started while searching: the camera turns round its centre by that rotation
+		s.Send("ISARCamera", "StartSearch");
+		s.Send("ISARCamera", "SetCameraRotate", "0,45,0");
+		s.Send("ISARCamera", "StartThemeFromOther", "280&190&poster7");
+		Assert.Equal("(90.0, 45.0, 0.0)", s.Find("ISARCamera").transform.eulerAngles.ToString());
 		Assert.Empty(s.Errors);
 	}
 
@@ -102,6 +107,16 @@ public class CameraTests
 			s.Send("ISARCamera", "StopSearch");
 			Assert.Equal(new[] { "StopAR()" }, Since(s, from));
 		}
+		// StopSearch cancels the one-second check: the next search keeps its full second
+		s.Send("ISARCamera", "StartSearch");
+		s.Wait(0.6f);
+		s.Send("ISARCamera", "StopSearch");
+		s.Send("ISARCamera", "StartSearch");
+		int next = s.Calls.Count;
+		s.Wait(0.6f);
+		Assert.Empty(Since(s, next));
+		s.Wait(0.5f);
+		Assert.Equal(new[] { "StopAR()" }, Since(s, next));
 		s.Send("ISARCamera", "StartThemeFromSearch", "320&213&demo&0");
 		Assert.False((bool)scan.scanEnabled);
 		Assert.Empty(s.Errors);

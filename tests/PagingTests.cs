@@ -10,7 +10,7 @@ public class PagingTests
 	static readonly string Dir = Session.TestData("paging");
 
 	// The theme, started outside AR (the demo mode: no target needed), resources from folder.
-	static Session Open(string folder = null)
+	static Session Open(string folder = null, string theme = null)
 	{
 		var s = new Session();
 		string files = "file://" + (folder ?? Dir) + "/MD5.FORMAT";
@@ -19,7 +19,7 @@ public class PagingTests
 		s.Send("ISARCamera", "SetResourcesServerURL", files + "[&]" + files + "[&]" + files + "[&]file://" + Dir);
 		s.Send("ISARCamera", "StartThemeFromSearch", "320&213&demo&1");
 		s.Wait(1f);
-		s.Send("ARTheme(Clone)", "LoadThemeData", File.ReadAllText(Path.Combine(Dir, "theme.json")));
+		s.Send("ARTheme(Clone)", "LoadThemeData", theme ?? File.ReadAllText(Path.Combine(Dir, "theme.json")));
 		s.Wait(2f);
 		return s;
 	}
@@ -146,7 +146,10 @@ public class PagingTests
 		string folder = Path.Combine(Path.GetTempPath(), "isar-paging-" + System.Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(folder);
 		foreach (string name in new[] { "img.png", "model.unity3d" }) File.Copy(Path.Combine(Dir, name), Path.Combine(folder, name));
-		var s = Open(folder);
+		// p2 gets a second picture, w3, whose file is missing until it is reloaded there
+		string theme = File.ReadAllText(Path.Combine(Dir, "theme.json"));
+		int at = theme.IndexOf("{\"widget_id\":\"w2\""), end = theme.LastIndexOf("]}]}");
+		var s = Open(folder, theme.Insert(end, "," + theme.Substring(at, end - at).Replace("w2", "w3").Replace("img.png", "late2.png")));
 		dynamic page = s.Component(Theme(s).pagesArray[0], "ISARPageDerivedManager");
 		Assert.Equal(4, (int)page.widgetsArray.Count);
 		Assert.True((bool)s.Static("MyISARUnity", "downloadResourcesError"));
@@ -156,6 +159,24 @@ public class PagingTests
 		Assert.Equal(5, (int)page.widgetsArray.Count);
 		Assert.Equal("w9", (string)s.Component(page.widgetsArray[4], "ISARWidgetDerivedManager").widget.widgetID);
 		Assert.False((bool)s.Static("MyISARUnity", "downloadResourcesError"));
+		s.Send("ARTheme(Clone)", "PlayCurrentPageAgain");
+		s.Wait(1f);
+		Assert.True(s.Alive(s.Find("w9")));
+
+		// the same on page 2: the page stays shown, the picture shows when it plays again, paging goes on
+		s.Send("ARTheme(Clone)", "PlayPage", "2");
+		s.Wait(0.6f);
+		Assert.Null(s.Find("w3"));
+		File.Copy(Path.Combine(Dir, "img.png"), Path.Combine(folder, "late2.png"));
+		s.Send("ARTheme(Clone)", "ReloadPageData");
+		s.Wait(0.6f);
+		Assert.True(s.Alive(s.Find("w2")));
+		s.Send("ARTheme(Clone)", "PlayCurrentPageAgain");
+		s.Wait(1f);
+		Assert.True(s.Alive(s.Find("w3")));
+		s.Send("ARTheme(Clone)", "PlayPage", "1");
+		s.Wait(1f);
+		Assert.Equal("ISARThemeUpdatePageTo(0)", s.Calls.Last(c => c.StartsWith("ISARThemeUpdatePageTo")));
 
 		dynamic image = Theme(s).themePlane;
 		Assert.True((bool)image.activeSelf);

@@ -94,7 +94,10 @@ public class RedPacketTests
 	[Fact]
 	public void DestroyingTheThemeDuringAGameEndsTheGameAndRemovesItsObjects()
 	{
+		// the circle pointed as the README says: the tracker runs and sees the target
 		var s = Open("StartThemeFromSearch", "320&213&demo&0", Theme);
+		s.Send("ISARCamera", "StartAR");
+		s.Track(true);
 		s.Send("RedPacketWidget(Clone)", "LoadGame", "file://" + Path.Combine(Dir, "game.bundle"));
 		s.Wait(4f);
 		Assert.Equal(1, Count(s, "ISARRedPacketStarted()"));

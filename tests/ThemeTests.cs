@@ -9,7 +9,7 @@ public class ThemeTests
 
 	// The app's steps for the demo theme (tests/data/theme): camera, save folder, file:// resource
 	// templates, the search's start, the theme data. Page 1 shows some 30 frames later.
-	internal static Session StartDemoTheme(string mode = "1")
+	internal static Session StartDemoTheme(string mode = "1", string theme = null)
 	{
 		var s = new Session();
 		s.Send("ISARCamera", "ARRequestAndInitCamera");
@@ -18,7 +18,7 @@ public class ThemeTests
 		s.Wait(1f);
 		s.Send("ISARCamera", "StartThemeFromSearch", "320&213&demo&" + mode);
 		s.Wait(0.5f);
-		s.Send("ARTheme(Clone)", "LoadThemeData", File.ReadAllText(Session.TestData("theme/theme.json")));
+		s.Send("ARTheme(Clone)", "LoadThemeData", theme ?? File.ReadAllText(Session.TestData("theme/theme.json")));
 		return s;
 	}
 
@@ -95,5 +95,16 @@ public class ThemeTests
 		s.Send("ARTheme(Clone)", "LoadThemeData", File.ReadAllText(Session.TestData("theme/theme.json")));
 		s.Wait(4f);
 		Assert.True(s.Alive(s.Find("p1-model/robot(Clone)")));
+	}
+
+	[Fact]
+	public void AnImageSequenceShowsItsPictureOnItsPlaneMirroredAsAPictureIs()
+	{
+		string theme = File.ReadAllText(Session.TestData("theme/theme.json"));
+		var s = StartDemoTheme("1", theme.Replace("\"p1-picture\", \"media_type\": 0", "\"p1-picture\", \"media_type\": 10"));
+		s.Wait(4f);
+		dynamic sequence = Media(s.Find("p1-picture").transform);
+		Assert.Equal("RGBA(1.000, 0.533, 0.000, 1.000)", Material(s, sequence.gameObject).mainTexture.GetPixel(0, 0).ToString());
+		Assert.Equal("(-8.0, 1.0, -6.0)", sequence.localScale.ToString());
 	}
 }
