@@ -100,7 +100,9 @@ public class ArrowManager : MonoBehaviour {
 							Vector3 temp = go.transform.GetComponentsInChildren<Renderer>()[j].transform.position;
 							Vector3 boundsSize = go.transform.GetComponentsInChildren<Renderer>()[j].bounds.size;
 							Vector3 tempScale = new Vector3(1,1,1);
-							return CheckPosition(temp,boundsSize,tempScale);
+							if(CheckPosition(temp,boundsSize,tempScale)){
+								return true;
+							}
 						}else{
 							continue;
 						}
@@ -230,7 +232,7 @@ public class ArrowManager : MonoBehaviour {
 		Vector3 dir = (worldPos - Camera.main.transform.position).normalized;
 		float dot = Vector3.Dot (Camera.main.transform.forward, dir);
 		if(dot<0){
-			vPoint2 = -vPoint2;
+			vPoint2 = vPointCenter*2-vPoint2;
 		}
 		if(vPoint2.x<vPointCenter.x){
 			if(GetPointOnLeft(vPoint2).x!=vPointError.x){

@@ -35,7 +35,6 @@ public abstract class ISARBehaviour : MonoBehaviour
     [SerializeField, HideInInspector]
     private bool isSupportFreeModeReal = false;
     //isSupportFreeModeReal 是否支持自由模式
-    [HideInInspector, SerializeField]
     public bool isSupportFreeMode {
         get {
             if ((int)YXSLAMVARManager.ISARGetTrackMode() == (int)TrackMode.ALL ||

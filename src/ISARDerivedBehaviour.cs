@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class ISARDerivedBehaviour : ISARBehaviour
 {
@@ -36,7 +37,7 @@ public class ISARDerivedBehaviour : ISARBehaviour
         string[] tokens = rotationString.Split(new char[] { ',' });
         if (tokens != null && tokens.Length == 3)
         {
-            Vector3 rotation = new Vector3(float.Parse(tokens[0]), float.Parse(tokens[1]), float.Parse (tokens[2]));
+            Vector3 rotation = new Vector3(float.Parse(tokens[0], CultureInfo.InvariantCulture), float.Parse(tokens[1], CultureInfo.InvariantCulture), float.Parse (tokens[2], CultureInfo.InvariantCulture));
             MyISARUnity.themeRotate = rotation;
         }
 
@@ -492,7 +493,7 @@ public class ISARDerivedBehaviour : ISARBehaviour
                 this.checkPoints[1] = new Vector2((float)(Screen.width / 4), (float)(Screen.height / 4));
                 this.checkPoints[2] = new Vector2((float)(3 * Screen.width / 4), (float)(Screen.height / 4));
                 this.checkPoints[3] = new Vector2((float)(3 * Screen.width / 4), (float)(3 * Screen.height / 4));
-                this.checkPoints[4] = new Vector2((float)(Screen.width / 4), (float)(Screen.height / 4));
+                this.checkPoints[4] = new Vector2((float)(Screen.width / 4), (float)(3 * Screen.height / 4));
                 this.checkPoints[5] = new Vector2((float)(Screen.width / 2), (float)(Screen.height / 4));
                 this.checkPoints[6] = new Vector2((float)(3 * Screen.width / 4), (float)(Screen.height / 2));
                 this.checkPoints[7] = new Vector2((float)(Screen.width / 2), (float)(3 * Screen.height / 4));

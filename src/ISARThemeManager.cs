@@ -328,7 +328,7 @@ public abstract class ISARThemeManager : MonoBehaviour
         if (dictionary.Contains("show_topic"))
         {
             bool showTopic = (bool)jsonData["show_topic"];
-            MyISARUnity.themeImageHidden = showTopic;
+            MyISARUnity.themeImageHidden = !showTopic;
         }
 
         if (MyISARUnity.trackingStatus == TrackingStatus.LOST)
@@ -423,8 +423,8 @@ public abstract class ISARThemeManager : MonoBehaviour
         yield return new WaitForEndOfFrame();
         //load image who should be recgnize
         JsonData themePictureData = themeData;
-        double pictureWidth = (double)themePictureData["width"];
-        double pictureHeight = (double)themePictureData["height"];
+        double pictureWidth = themePictureData["width"].IsInt ? (int)themePictureData["width"] : (double)themePictureData["width"];
+        double pictureHeight = themePictureData["height"].IsInt ? (int)themePictureData["height"] : (double)themePictureData["height"];
         
         MyISARUnity.themeImageSize = new Vector2((float)pictureWidth, (float)pictureHeight);
 
@@ -520,7 +520,7 @@ public abstract class ISARThemeManager : MonoBehaviour
         Texture2D texture = UnityToPlatform.ActiveISARProcessBlurImage(imagePath, width, height);
         if (texture != null)
         {
-            blurImagePlan = Instantiate<GameObject>(blurImagePlan);
+            blurImagePlan = Instantiate<GameObject>(themePlane);
             if (blurImagePlan != null)
             {
                 blurImagePlan.transform.parent = transform;

@@ -94,7 +94,7 @@ public class MyISARBehaviour : MonoBehaviour
             checkPoints[1] = new Vector2(Screen.width / 4, Screen.height / 4);
             checkPoints[2] = new Vector2(3 * Screen.width / 4, Screen.height / 4);
             checkPoints[3] = new Vector2(3 * Screen.width / 4, 3 * Screen.height / 4);
-            checkPoints[4] = new Vector2(Screen.width / 4, Screen.height / 4);
+            checkPoints[4] = new Vector2(Screen.width / 4, 3 * Screen.height / 4);
             checkPoints[5] = new Vector2(Screen.width / 2, Screen.height / 4);
             checkPoints[6] = new Vector2(3 * Screen.width / 4, Screen.height / 2);
             checkPoints[7] = new Vector2(Screen.width / 2, 3 * Screen.height / 4);
@@ -290,6 +290,12 @@ public class MyISARBehaviour : MonoBehaviour
         CameraDevice.Instance.SetFocusMode(CameraDevice.FocusMode.FOCUS_MODE_CONTINUOUSAUTO);
     }
 
+
+    private void OnDestroy() {
+        InputController.SingleTapped -= SingeTapAction;
+        InputController.DoubleTapped -= DoubleTapAction;
+        InputController.BackButtonTapped -= BackButtonTappedAction;
+    }
 
     private void OnApplicationPause(bool pause) {
         UnityToPlatform.ActiveISARUnityPaused(pause ? 1 : 0);

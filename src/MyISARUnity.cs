@@ -383,7 +383,7 @@ public static class MyISARUnity
 		}
 		
 		string type = null;
-		if (md5Parts != null && md5Parts.Length > 0) {
+		if (md5Parts != null && md5Parts.Length > 1) {
 			type = md5Parts [1];
 		}
 		
@@ -493,7 +493,7 @@ public static class MyISARUnity
 		}
 		
 		string type = null;
-		if (md5Parts != null && md5Parts.Length > 0) {
+		if (md5Parts != null && md5Parts.Length > 1) {
 			type = md5Parts [1];
 		}
 		
@@ -695,7 +695,8 @@ public static class MyISARUnity
 			} catch (Exception) {
 				
 			}  finally {
-				sr.Close();
+				if (sr != null)
+					sr.Close();
 			}
 			
 		}
@@ -858,7 +859,7 @@ public static class MyISARUnity
 				}
 				
 			}
-			return pathExtension;
+			return pathExtension.Contains("/") ? null : pathExtension;
 			
 			
 		} else {

@@ -111,7 +111,7 @@ public class PCTest : MonoBehaviour {
 		}
 		else if (go == arFromDiscoverBtn.gameObject) {
 			UtilDebug.Log ("arFromDiscoverBtn");
-			ISARDerivedManager.Instance.StartThemeFromSearch ("320&213&" + strPicMD5 + "&1");
+			ISARDerivedManager.Instance.StartThemeFromOther ("320&213&" + strPicMD5 + "&1");
 		}
 		else if (go == arStopBtn.gameObject) {
 			UtilDebug.Log ("arStopBtn");

@@ -45,6 +45,7 @@ public class Test : MonoBehaviour {
 		yield return request;
 		if (request.error != null) {
 			Debug.Log("isHttpError : " + request.error);
+			yield break;
 		}
 		AssetBundle bundle = request.assetBundle;
 		Object[] obj = bundle.LoadAllAssets(typeof(GameObject));
@@ -150,6 +151,7 @@ public class Test : MonoBehaviour {
 		yield return request;
 		if (request.error != null) {
 			Debug.Log("isHttpError : " + request.error);
+			yield break;
 		}
         AssetBundle bundle = request.assetBundle;
         Object objTest = bundle.mainAsset as GameObject;

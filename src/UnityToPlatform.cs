@@ -113,7 +113,7 @@ public class UnityToPlatform{
 			float main=float.Parse(versionSplits[0]);
 			if(main>=8.1f)
 			{
-				return false;
+				return true;
 			}
 		}
 		return false;

@@ -68,7 +68,7 @@ public abstract class ISARManager : MonoBehaviour {
 
     private IEnumerator sleepHandler() {
         yield return new WaitForSeconds (1);
-        Screen.sleepTimeout = 0;
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
         Application.targetFrameRate = 30;
         UnityToPlatform.ISARScreenWHHandler (Screen.width, Screen.height);
     }
@@ -117,7 +117,7 @@ public abstract class ISARManager : MonoBehaviour {
     public void StartThemeFromCache(string themeInfo) {
         UtilDebug.Log ("StartThemeFromCache : " + themeInfo);
         StopCoroutine ("StartThemeFromCacheAsync");
-        StartCoroutine (StartThemeFromCacheAsync (themeInfo));
+        StartCoroutine ("StartThemeFromCacheAsync", themeInfo);
     }
 
     private IEnumerator StartThemeFromCacheAsync(string themeInfo) {

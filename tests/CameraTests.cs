@@ -156,6 +156,8 @@ public class CameraTests
 		Assert.Equal(0f, (float)theme.transform.position.y);
 		Assert.Equal(2, (int)Texture(s, manager.themePlane).width);
 		Assert.Equal(1, (int)Texture(s, s.Find("w1").transform.GetChild(0).gameObject).width);
+		// a resource name without an extension is read from the folder under that name
+		Assert.Equal(1, (int)Texture(s, s.Find("w2").transform.GetChild(0).gameObject).width);
 
 		dynamic behaviour = s.Component(s.Find("ISARCamera"), "ISARDerivedBehaviour");
 		Assert.Equal("demo", (string)behaviour.CurrentTargteName);
@@ -170,6 +172,11 @@ public class CameraTests
 		s.SetStatic("UnityEngine.AndroidHost", "PosePosition", new[] { 3000f, 400f, 106.5f });
 		s.Wait(0.2f);
 		Assert.NotNull(s.Find("directionArrowUI"));
+		// the theme behind the camera and to its right: the arrow stands at the right edge
+		s.SetStatic("UnityEngine.AndroidHost", "PoseOrientation", new[] { -0.70710677f, 0f, 0f, 0.70710677f });
+		s.SetStatic("UnityEngine.AndroidHost", "PosePosition", new[] { 60f, 400f, 106.5f });
+		s.Wait(0.2f);
+		Assert.Equal(296f, (float)s.Find("arrowImg").transform.localPosition.x, 1);
 		s.Send("ISARCamera", "ARThemeIsSupportRemindArrowOutside", "false");
 		s.Wait(0.1f);
 		Assert.Null(s.Find("directionArrowUI"));

@@ -91,6 +91,7 @@ namespace UnityEngine
 		}
 	}
 
+	public static class SleepTimeout { public const int NeverSleep = -1; }
 	public struct Resolution { public int width, height, refreshRate; }
 	public static partial class Screen
 	{

@@ -321,8 +321,8 @@ namespace UnityEngine
 		public float progress { get { return isDone ? 1f : 0f; } }
 	}
 
-	[AttributeUsage(AttributeTargets.All)] public sealed class SerializeField : Attribute { }
-	[AttributeUsage(AttributeTargets.All)] public sealed class HideInInspector : Attribute { }
+	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
+	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute { public RequireComponent(Type t) { } }
 	[AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }

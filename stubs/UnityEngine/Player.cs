@@ -273,6 +273,7 @@ namespace UnityEngine
 			{
 				var tt = (Transform)to;
 				tt.localPosition = ft.localPosition; tt.localRotation = ft.localRotation; tt.localScale = ft.localScale;
+				if (ft is RectTransform fr) ((RectTransform)to).sizeDelta = fr.sizeDelta;
 				return;
 			}
 			bool script = from is MonoBehaviour;
