@@ -12,9 +12,9 @@ public class EventManager
 
     public void addEvent(string type, EventHandler eventHs = null)
     {
-        // Only the first registration for a type is kept; later calls for that type are ignored,
-        // and removal drops the whole entry.
-        if (!dict.ContainsKey(type))
+        // Only the first handler registered for a type is kept; a call without one registers nothing,
+        // later calls for that type are ignored, and removal drops the whole entry.
+        if (eventHs != null && !dict.ContainsKey(type))
         {
             EventHandler handler = null;
             handler += eventHs;

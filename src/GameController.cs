@@ -129,8 +129,12 @@ public class GameController : MonoBehaviour
 		yield return loadW;
 
 		if (!string.IsNullOrEmpty (loadW.error)) {
+			loadW.Dispose ();
 			loadW = null;
 		} else {
+			if (isBegin) {
+				DestroyGame ();
+			}
 			AssetBundle bundle = loadW.assetBundle;
 			if (bundle.Contains ("CirclePrefad")) {
 				circleObject = bundle.LoadAsset<GameObject> ("CirclePrefad");
@@ -142,6 +146,7 @@ public class GameController : MonoBehaviour
 				zhezhaoObj = bundle.LoadAsset<GameObject> ("zhezhaoObj");
 			}
 			bundle.Unload (false);
+			loadW.Dispose ();
 			loadW = null;
 		}
 
@@ -239,6 +244,7 @@ public class GameController : MonoBehaviour
 		mainCon.circle = circle;
 		mainCon.setData (this.time, this.money, this.percent,this.count, this.isRandom);
         
+		if (zhezhaoObj != null) {
 		zhezhaoObj = GameObject.Instantiate(zhezhaoObj) as GameObject;
         eulerAngles = Camera.main.transform.eulerAngles;
         Camera.main.transform.eulerAngles = new Vector3(90, 0, 0);
@@ -246,6 +252,7 @@ public class GameController : MonoBehaviour
         zhezhaoObj.transform.localPosition = new Vector3(0, 0, 80);
         Camera.main.transform.eulerAngles = eulerAngles;
         zhezhaoObj.SetActive (false);
+		}
 
 		registerEvent ();
 		isBegin = true;
@@ -298,6 +305,8 @@ public class GameController : MonoBehaviour
 		if (zhezhaoObj != null) {
 			zhezhaoObj.SetActive (true);
 			RedPacketPlugin.RedPacketStarted ();
+		} else {
+			RedPacketPlugin.RedPacketStarted ();
 		}
 		if(tempPause){
 			PauseGame (tempPause);
@@ -343,7 +352,7 @@ public class GameController : MonoBehaviour
 
 	void OnApplicationPause(bool pause)
 	{
-		PauseGame (pause);
+		PauseGame (pause || isManualPause);
 		PauseSound(pause);
 
 	}

@@ -227,7 +227,7 @@ public class MainController : MonoBehaviour {
 		onceMoneyCount = Mathf.FloorToInt(moneyCount / totalCount);
 
         if (onceMoneyCount < 1){
-            lastMoneyCount = 3;
+            lastMoneyCount = Math.Min(3, moneyCount);
         }else
         {
             lastMoneyCount = Math.Max(moneyCount % totalCount + onceMoneyCount, 3);
@@ -315,7 +315,7 @@ public class MainController : MonoBehaviour {
 		towd = float.Parse(towd.ToString("#.00"));
 		for (int i = 0; i < arr.Length; i++) {
 			if (i == arr.Length - 1) {
-				arr [i] = arr[i - 1];
+				arr [i] = total;
 				continue;
 			}
 			if (total - towd > 0) {

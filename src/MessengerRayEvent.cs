@@ -174,7 +174,7 @@ static internal class MessengerRayEvent {
     }
 
     /// <summary>
-    /// Clears the flag but keeps the entry in the list, so a later add finds it and reuses it.
+    /// Clears the flag once go has no handler left for the event, but keeps the entry in the list, so a later add finds it and reuses it.
     /// </summary>
     public static void OnTouchListenerRemoving(string eventType, GameObject go)
     {
@@ -184,7 +184,7 @@ static internal class MessengerRayEvent {
             {
                 if (RaycastAutoEvent.listRaycastEventData[i].go == go)
                 {
-                    SetTouchStatus(eventType, RaycastAutoEvent.listRaycastEventData[i], false);                   
+                    SetTouchStatus(eventType, RaycastAutoEvent.listRaycastEventData[i], eventTable.ContainsKey(eventType) && eventTable[eventType].ContainsKey(go));                   
                     break;
                 }
             }

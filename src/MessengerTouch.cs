@@ -184,14 +184,14 @@ internal static class MessengerTouch {
         }
     }
     /// <summary>
-    /// Clears the flag on the first TouchDatas for go. The entry itself stays in both FingerUtils
+    /// Clears the flag on the first TouchDatas for go once go has no handler left for the event. The entry itself stays in both FingerUtils
     /// collections.
     /// </summary>
     public static void OnTouchListenerRemoving(string eventType, GameObject go) {
         if (FingerUtils.dicListener_TouchDatas != null) {
             for (int i = 0; i < FingerUtils.dicListener_TouchDatas.Count; i++) {
                 if (FingerUtils.dicListener_TouchDatas[i].go == go) {
-                    SetTouchStatus(eventType, FingerUtils.dicListener_TouchDatas[i], false);
+                    SetTouchStatus(eventType, FingerUtils.dicListener_TouchDatas[i], eventTable.ContainsKey(eventType) && eventTable[eventType].ContainsKey(go));
                     break;
                 }
             }

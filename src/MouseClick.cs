@@ -51,7 +51,7 @@ public class MouseClick : MonoBehaviour
     
     protected void OnClickFun(GameObject go)
     {
-        ISARWidgetManager widgetManager = transform.parent.gameObject.GetComponent<ISARWidgetManager>();
+        ISARWidgetManager widgetManager = transform.parent ? transform.parent.gameObject.GetComponent<ISARWidgetManager>() : null;
 
         if (widgetManager)
         {

@@ -71,6 +71,10 @@ public class RedPacketTests
 		int updates = Count(s, "ISARRedPacketTimeUpdate");
 		s.Send("RedPacketWidget(Clone)", "PauseRedPacket", "true");
 		s.Wait(2f);
+		// the system's pause and resume keep the app's pause
+		s.Pause(true);
+		s.Pause(false);
+		s.Wait(1.1f);
 		Assert.Equal(updates, Count(s, "ISARRedPacketTimeUpdate"));
 		s.Send("RedPacketWidget(Clone)", "PauseRedPacket", "false");
 		s.Wait(1.1f);
@@ -124,5 +128,32 @@ public class RedPacketTests
 		s.Frame();
 		float[] amounts = Amounts(s.Component(s.Find("GoldGamePrefad(Clone)"), "MainController"));
 		Assert.Equal(Enumerable.Repeat(1f, 10), amounts);
+
+		// a cash that three packets can't split evenly: the last one takes the rest
+		s = Open("StartThemeFromSearch", "320&213&demo&0", Theme.Replace("\"hb_cash_type\":1", "\"hb_cash_type\":0").Replace("\"hb_count_once_game\":10", "\"hb_count_once_game\":3"));
+		s.Send("RedPacketWidget(Clone)", "LoadGame", "file://" + Path.Combine(Dir, "game.bundle"));
+		s.Frame();
+		amounts = Amounts(s.Component(s.Find("GoldGamePrefad(Clone)"), "MainController"));
+		Assert.Equal(new[] { 3.33f, 3.33f }, amounts.Take(2));
+		Assert.Equal(10f, amounts.Sum(), 3);
+	}
+
+	[Fact]
+	public void AGameOfTwoPacketsFromABundleWithoutTheMaskLoadedTwiceRunsOnceToItsEnd()
+	{
+		var s = Open("StartThemeFromSearch", "320&213&demo&0", Theme.Replace("\"hb_count_once_game\":10", "\"hb_count_once_game\":2"));
+		string bundle = "file://" + Path.Combine(Dir, "nomask.bundle");
+		s.Send("RedPacketWidget(Clone)", "LoadGame", bundle);
+		s.Wait(1f);
+		dynamic first = s.Find("GoldGamePrefad(Clone)");
+		// loaded again while the first game counts down: that game makes way for the new one
+		s.Send("RedPacketWidget(Clone)", "LoadGame", bundle);
+		s.Frame();
+		Assert.False(s.Alive(first));
+		for (int i = 0; i < 20 * 30 && Count(s, "ISARRedPacketEnded") == 0; i++) s.Frame();
+		Assert.Equal(1, Count(s, "ISARRedPacketStarted()"));
+		Assert.Equal(1, Count(s, "ISARRedPacketEnded()"));
+		Assert.Equal(2, Amounts(s.Component(s.Find("GoldGamePrefad(Clone)"), "MainController")).Length);
+		Assert.Empty(s.Errors);
 	}
 }
