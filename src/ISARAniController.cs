@@ -35,7 +35,7 @@ public class ISARAniController : MonoBehaviour {
                 if (type == 0)
                     aniClip.wrapMode = WrapMode.Once;//这句话是动画播完后怎么继续执行动画
                 else
-                    aniClip.wrapMode = WrapMode.Loop;
+                    aniClip.wrapMode = type == 2 ? WrapMode.PingPong : WrapMode.Loop;
             }
             return;
         }

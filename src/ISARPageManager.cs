@@ -186,7 +186,7 @@ public abstract class ISARPageManager : MonoBehaviour
 		}
 		
 		if (pageDataDict.Contains ("turning_delay")) {
-			pagingTime			   = (int)pageData["turning_delay"];		                			
+			pagingTime			   = pageData["turning_delay"].IsInt ? (int)pageData["turning_delay"] : (float)(double)pageData["turning_delay"];		                			
 		}
 				
 		//解析page消失动画数据
@@ -272,7 +272,13 @@ public abstract class ISARPageManager : MonoBehaviour
 			}
 			
 			StartCoroutine(LoadPageWidgets());
-		}	
+		}else{
+			if(pageIndex == 0 && ISARThemeDerivedManager.Instance){
+				ISARThemeDerivedManager.Instance.LoadThemeImageWithAssetBundle(null);
+			}
+			StartCoroutine(LoadPageWidgets());
+		}
+		assetBundleRequest.Dispose();
 	}
 	
 	public IEnumerator LoadPageWidgets()

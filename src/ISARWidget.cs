@@ -320,7 +320,7 @@ public class ISARWidget
                         if (MyISARUnity.URLIsRemote(resourceURL))
                         {
                             resourceURL = MyISARUnity.GetResourceSavePath(resourceMD5, resourceURL);
-                            MyISARUnity.WriteTextureToFile(imageRequest.texture, resourceURL);
+                            MyISARUnity.WriteTextureToFile(widgetTexture, resourceURL);
                         }
                         loadError = string.Empty;
                     }
@@ -492,7 +492,7 @@ public class ISARWidget
                                 widgetScaleStart = new Vector3(0, 0, 0);
                                 break;
                             }
-                            modelName = modelName.Remove(modelName.Length-4);//去除.fbx后缀
+                            modelName = modelName.Remove(modelName.LastIndexOf('.'));//去除.fbx或.unity3d后缀
                             if (modelName.Contains("/"))
                             {
                                 string[] ttttt = modelName.Split('/');
@@ -874,7 +874,7 @@ public class ISARWidget
                                     if (MyISARUnity.URLIsRemote(resourceURL))
                                     {
                                         resourceURL = MyISARUnity.GetResourceSavePath(urlMd5, resourceURL);
-                                        MyISARUnity.WriteTextureToFile(imageRequest.texture, resourceURL);
+                                        MyISARUnity.WriteTextureToFile(widgetTexture, resourceURL);
                                     }
                                     loadError = string.Empty;
                                 }
@@ -911,7 +911,7 @@ public class ISARWidget
                     bHasAppears = true;
                 }
             }
-            if(!bHasAppears){
+            if(!bHasAppears && widgetDataDic.Contains("defaultAppears")){
                 JsonData jdTemp = JsonMapper.ToObject("[" + widgetData["defaultAppears"].ToJson() + "]");
                 appearsAnimations = jdTemp;
             }
@@ -1172,7 +1172,7 @@ public class ISARWidget
                                     widgetScaleStart = new Vector3(0, 0, 0);
                                     break;
                                 }
-                                modelName = modelName.Remove(modelName.Length - 4);
+                                modelName = modelName.Remove(modelName.LastIndexOf('.'));
                                 if (modelName.Contains("/"))
                                 {
                                     string[] ttttt = modelName.Split('/');

@@ -454,7 +454,8 @@ public abstract class ISARWidgetManager : MonoBehaviour
 		Vector3 pos = obj.transform.position;
 		obj.transform.position = Vector3.zero;
 		
-		float x0 = 0, x1 = 0, y0 = 0, y1 = 0, z0 = 0, z1 = 0;
+		Bounds first = rds.Length > 0 ? rds[0].bounds : new Bounds();
+		float x0 = first.max.x, x1 = first.min.x, y0 = first.max.y, y1 = first.min.y, z0 = first.max.z, z1 = first.min.z;
 		foreach (Renderer rd in rds)
 		{
 			Vector3 max = rd.bounds.max;

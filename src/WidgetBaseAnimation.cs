@@ -58,7 +58,7 @@ public class WidgetBaseAnimation
 			JsonData arrayStart = baseAnimation ["start"];
 			if (arrayStart.IsArray && arrayStart.Count >= 2 && arrayStart.Count < 5) {
 				for (int i = 0; i < arrayStart.Count; i++) {
-					double valueOfArray = (double)arrayStart [i];
+					double valueOfArray = arrayStart [i].IsInt ? (int)arrayStart [i] : (double)arrayStart [i];
 					startValue [i] = (float)valueOfArray;
 				}
 				
@@ -69,7 +69,7 @@ public class WidgetBaseAnimation
 			JsonData arrayEnd = baseAnimation ["end"];
 			if (arrayEnd.IsArray && arrayEnd.Count >=2 && arrayEnd.Count < 5) {
 				for (int i =0; i < arrayEnd.Count; i++) {
-					double valueOfArray = (double)arrayEnd [i];
+					double valueOfArray = arrayEnd [i].IsInt ? (int)arrayEnd [i] : (double)arrayEnd [i];
 					endValue [i] = (float)valueOfArray;
 				}
 			}
@@ -79,9 +79,9 @@ public class WidgetBaseAnimation
 		if (idict.Contains ("anchor_point")) {
 			JsonData arrayAnchorPoint = baseAnimation ["anchor_point"];
 			if (arrayAnchorPoint.IsArray && arrayAnchorPoint.Count > 2) {
-				double valueOfX = (double)arrayAnchorPoint [0];
-				double valueOfY = (double)arrayAnchorPoint [1];
-				double valueOfZ = (double)arrayAnchorPoint [2];
+				double valueOfX = arrayAnchorPoint [0].IsInt ? (int)arrayAnchorPoint [0] : (double)arrayAnchorPoint [0];
+				double valueOfY = arrayAnchorPoint [1].IsInt ? (int)arrayAnchorPoint [1] : (double)arrayAnchorPoint [1];
+				double valueOfZ = arrayAnchorPoint [2].IsInt ? (int)arrayAnchorPoint [2] : (double)arrayAnchorPoint [2];
 				anchorPoint = new Vector3 ((float)valueOfX, (float)valueOfY, (float)valueOfZ);
 			}
 		}

@@ -31,13 +31,13 @@ public class WidgetGroupAnimation
 		
 		// loadStartTime
 		if (idict.Contains ("start_time")) {
-			double st = (double)groupAnimationData ["start_time"];
+			double st = groupAnimationData ["start_time"].IsInt ? (int)groupAnimationData ["start_time"] : (double)groupAnimationData ["start_time"];
 			startTime = (float)st;
 		}
 
 		// loadDuration
 		if (idict.Contains ("duration")) {
-			double d = (double)groupAnimationData ["duration"];
+			double d = groupAnimationData ["duration"].IsInt ? (int)groupAnimationData ["duration"] : (double)groupAnimationData ["duration"];
 			duration = (float)d;
 			UtilDebug.Log ("LoadGroupAnimation duration : "+duration);
 		}
@@ -58,7 +58,7 @@ public class WidgetGroupAnimation
 		}
 		
 		// map base an_types
-		JsonData arrayBaseAnimations = groupAnimationData ["an_types"];
+		JsonData arrayBaseAnimations = idict.Contains ("an_types") ? groupAnimationData ["an_types"] : new JsonData ();
 		if (arrayBaseAnimations.IsArray) {
 			AddBaseAnimation (arrayBaseAnimations);
 		}

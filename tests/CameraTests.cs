@@ -4,7 +4,8 @@ using Xunit;
 
 // The app's camera, search, capture and settings messages to "ISARCamera". The theme of
 // tests/data/camera: page p1 holds one image (w1), its theme image t.png is also listed in
-// page.bundle (taken when the app asks for asset bundles); page p2 is empty.
+// page.bundle (taken when the app asks for asset bundles); w2's resource name has no extension, w3
+// has no appear animations; page p2 is empty.
 public class CameraTests
 {
 	static readonly string Dir = Session.TestData("camera");
@@ -187,6 +188,17 @@ public class CameraTests
 		Assert.Null(Texture(s, s.Component(s.Find("ARTheme(Clone)"), "ISARThemeDerivedManager").themePlane));
 		Assert.Equal(1, (int)Texture(s, s.Find("w1").transform.GetChild(0).gameObject).width);
 		Assert.Empty(s.Errors);
+
+		// a page bundle that can't be had: the page loads its widgets from the folder all the same
+		s = Camera();
+		s.Send("ISARCamera", "SetThemeResourceFolder", Dir);
+		s.Send("ISARCamera", "UseAssetBundle", "true");
+		s.Send("ISARCamera", "StartThemeFromSearch", "320&213&demo&0");
+		s.Wait(0.5f);
+		s.Send("ARTheme(Clone)", "LoadThemeData", File.ReadAllText(Path.Combine(Dir, "theme.json")).Replace("DIR/page.bundle", "DIR/none.bundle").Replace("DIR", Dir));
+		s.Wait(1f);
+		Assert.Equal(1, (int)Texture(s, s.Find("w1").transform.GetChild(0).gameObject).width);
+		Assert.Contains("ISARThemeStatus(6)", s.Calls);
 	}
 
 	[Fact]

@@ -92,9 +92,10 @@ public class ThemeTests
 		s.Wait(1f);
 		s.Send("ISARCamera", "StartThemeFromSearch", "320&213&demo&1");
 		s.Wait(0.5f);
-		s.Send("ARTheme(Clone)", "LoadThemeData", File.ReadAllText(Session.TestData("theme/theme.json")));
+		// this time the model is named with the bundle suffix: the bundle's second asset
+		s.Send("ARTheme(Clone)", "LoadThemeData", File.ReadAllText(Session.TestData("theme/theme.json")).Replace("robot.fbx", "robot2.unity3d"));
 		s.Wait(4f);
-		Assert.True(s.Alive(s.Find("p1-model/robot(Clone)")));
+		Assert.True(s.Alive(s.Find("p1-model/robot2(Clone)")));
 	}
 
 	[Fact]
