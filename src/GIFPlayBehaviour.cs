@@ -132,6 +132,7 @@ public class GIFPlayBehaviour : MonoBehaviour {
         if (mIsInited)
         {
             mIsInited = false;
+            mIsReady = false;
             mGifPlayer.DeinitPlayer();
             UnityEngine.Object.Destroy(mGifTexture);
             mGifTexture = null;

@@ -38,6 +38,7 @@ public class ISARGifPlayer
     public bool DeinitPlayer()
     {
         StopImpl();
+        if (Instances.ContainsKey(uuid) && Instances[uuid] == this) Instances.Remove(uuid);
         return DeinitPlayerImpl();
     }
 

@@ -112,7 +112,7 @@ public class ISARVideoPlayer : MonoBehaviour {
 
 			if (MyISARUnity.URLIsRemote(resourcePath)) {	//save file
 				resourcePath = MyISARUnity.GetResourceSavePath(strPath, resourcePath);					
-				MyISARUnity.WriteTextureToFile (www.texture, resourcePath);
+				MyISARUnity.WriteTextureToFile ((Texture2D)mDefalutImgObject.GetComponent<Renderer> ().material.mainTexture, resourcePath);
 			}
 		
 		} else {
@@ -311,6 +311,7 @@ public class ISARVideoPlayer : MonoBehaviour {
 				mVideoPlayer.PlayVideo(false, mVideoPlayer.GetCurrentPlayPosition());
 
 			}
+			mOldState = mCurrentState;
 			if(mCurrentState!= MoviePlayHelper.MediaPlayState.PLAYING){
 				mVideoPlayer.ISARVideoPauseApplication(false);
 			}

@@ -53,9 +53,20 @@ public class TouchTests
 		var s = Open();
 		Assert.Equal(new[] { "ISARTouchAction({\"type\":1,\"url\":\"https://example.org/shop\"})" }, Tap(s, "link"));
 		Assert.Equal(new[] { "GetCurrentPlayPosition()", "PlayVideo(false, 0)" }, Tap(s, "video"));
-		Assert.Equal(new[] { "PauseVideo()" }, Tap(s, "video"));
-		// a double tap (the second within 0.3 s) plays the video full screen, the single tap never runs
+		// the system pauses and resumes: a playing video plays on, one the user paused stays paused
 		int from = s.Calls.Count;
+		s.Pause(true);
+		s.Pause(false);
+		s.Wait(0.5f);
+		Assert.Contains(Since(s, from), c => c.StartsWith("PlayVideo(false"));
+		Assert.Equal(new[] { "PauseVideo()" }, Tap(s, "video"));
+		from = s.Calls.Count;
+		s.Pause(true);
+		s.Pause(false);
+		s.Wait(0.5f);
+		Assert.DoesNotContain(Since(s, from), c => c.StartsWith("PlayVideo"));
+		// a double tap (the second within 0.3 s) plays the video full screen, the single tap never runs
+		from = s.Calls.Count;
 		float[] video = At(s, "video");
 		s.Tap(video[0], video[1]);
 		s.Tap(video[0], video[1]);
