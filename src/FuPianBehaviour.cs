@@ -81,4 +81,12 @@ public class FuPianBehaviour : MonoBehaviour {
 		Graphics.Blit (source, destination);
 		}
 	}
+
+	void OnDisable ()
+	{
+		if (curMaterial)
+		{
+			DestroyImmediate (curMaterial);
+		}
+	}
 }

@@ -139,7 +139,7 @@ public class ISARWeatherController : MonoBehaviour {
 			if (effect == null || !isLoadOk) {
 				// A download started with a null URL leaves loadUrl empty, so that download is not
 				// restarted here.
-				if (!string.IsNullOrEmpty (loadUrl) && index > -1) {
+				if (!string.IsNullOrEmpty (loadUrl)) {
 					InitAllWeatherName (loadUrl, index);
 					return;
 				}
@@ -234,6 +234,9 @@ public class ISARWeatherController : MonoBehaviour {
 		if (bundle != null) {
 			GameObject effect = request.asset as GameObject;
 			isLoadCurrentEffect = false;
+			if (effect == null) {
+				return null;
+			}
 			AudioSource audioSource = effect.GetComponent<AudioSource>();
 			if (audioSource != null) {
 				audioSource.enabled = false;
@@ -334,6 +337,12 @@ public class ISARWeatherController : MonoBehaviour {
 			}
 			if ((int)WeatherType.Fog + type < weatherNames.Length) {
 				GameObject asset = getEffect ((int)WeatherType.Fog + type);
+				if (asset == null) {
+					return;
+				}
+				if (hazeEffect != null) {
+					Destroy(hazeEffect);
+				}
 				hazeEffect = Instantiate(asset) as GameObject;
 				hazeEffect.SetActive(true);
 			}
@@ -406,6 +415,7 @@ public class ISARWeatherController : MonoBehaviour {
 					audioSource.Stop();
 				}
 				else{
+					audioSource.enabled = true;
 					audioSource.Play();
 				}
 
@@ -419,6 +429,7 @@ public class ISARWeatherController : MonoBehaviour {
 						audioSourceData.Stop();
 					}
 					else{
+						audioSourceData.enabled = true;
 						audioSourceData.Play();
 					}
 				}

@@ -92,7 +92,7 @@ public class LoadingAnimation : MonoBehaviour {
 		        }
 	}
 	
-	void OnDestory()
+	void OnDestroy()
 	{
 		if(frameTexture != null)
 		{

@@ -35,7 +35,7 @@ public class PuPianEffectBehaviour : MonoBehaviour {
 			curShader = Shader.Find("Custom/FuPian");
 		}
 		if (normalMaterial == null) {
-			normalMaterial = new Material ("VideoMaterial");
+			normalMaterial = new Material (Shader.Find ("VideoMaterial"));
 		}
 	}
 	

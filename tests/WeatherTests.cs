@@ -63,6 +63,11 @@ public class WeatherTests
 		s.Send("ISARCamera", "ShowOrHideWeather", "true");
 		Assert.True((bool)haze.activeSelf);
 		Assert.True((bool)sunny.activeSelf);
+		// another level replaces the haze
+		s.Send("ISARCamera", "ShowHazeEffect", "3");
+		s.Frame();
+		Assert.False(s.Alive(s.Find("vfx_HazeMedium(Clone)")));
+		Assert.NotNull(s.Find("vfx_HazeHeavy(Clone)"));
 		Assert.Empty(s.Errors);
 	}
 
@@ -75,6 +80,34 @@ public class WeatherTests
 		Assert.True((bool)sound.isPlaying);
 		s.Send("ISARCamera", "PlayWeatherSound", "true*true");
 		Assert.False((bool)sound.isPlaying);
+		// a weather shown while the sound is stopped plays when the sound is asked for again
+		s.Send("ISARCamera", "SwitchWeather", "5");
+		s.Send("ISARCamera", "PlayWeatherSound", "true*false");
+		Assert.True((bool)s.Component(s.Find("vfx_RainStorm(Clone)"), "UnityEngine.AudioSource").isPlaying);
+	}
+
+	[Fact]
+	public void AWeatherMissingFromTheBundleShowsNothingAndABundleLoadedWithoutOneSurvivesAPause()
+	{
+		var s = new Session();
+		s.Frame();
+		s.Send("ISARCamera", "InitWeather", "file://" + Session.TestData("weather/weather.bundle") + "*0*vfx_Overcast,vfx_Missing,vfx_Sunny");
+		s.Wait(0.2f);
+		s.Send("ISARCamera", "SwitchWeather", "1");
+		s.Send("ISARCamera", "SwitchWeather", "2");
+		Assert.NotNull(s.Find("vfx_Sunny(Clone)"));
+		Assert.Empty(s.Errors);
+
+		// no weather asked for: the app goes to the background and back, then asks for one
+		s = new Session();
+		s.Frame();
+		s.Send("ISARCamera", "InitWeather", "file://" + Session.TestData("weather/weather.bundle") + "*-1");
+		s.Wait(0.2f);
+		s.Pause(true);
+		s.Pause(false);
+		s.Wait(0.2f);
+		s.Send("ISARCamera", "SwitchWeather", "5");
+		Assert.NotNull(s.Find("vfx_RainStorm(Clone)"));
 	}
 
 	[Fact]

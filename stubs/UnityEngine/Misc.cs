@@ -13,7 +13,7 @@ namespace UnityEngine
 		public bool playOnAwake = true;
 		public bool loop;
 		public bool isPlaying { get; private set; }
-		public void Play() { isPlaying = clip != null; }
+		public void Play() { isPlaying = clip != null && enabled; }
 		public void Stop() { isPlaying = false; }
 	}
 	public static partial class AudioListener
