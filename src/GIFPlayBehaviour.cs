@@ -36,6 +36,8 @@ public class GIFPlayBehaviour : MonoBehaviour {
 
             if (!mGifPlayer.LoadGif())
             {
+                mGifPlayer.DeinitPlayer();
+                UnityEngine.Object.Destroy(mGifTexture);
                 enabled = false;
                 return;
             }
