@@ -174,7 +174,8 @@ static internal class MessengerRayEvent {
     }
 
     /// <summary>
-    /// Clears the flag once go has no handler left for the event, but keeps the entry in the list, so a later add finds it and reuses it.
+    /// Clears the flag once go has no handler left for the event, but keeps the entry in the list,
+    /// so a later add finds it and reuses it.
     /// </summary>
     public static void OnTouchListenerRemoving(string eventType, GameObject go)
     {

@@ -184,8 +184,8 @@ internal static class MessengerTouch {
         }
     }
     /// <summary>
-    /// Clears the flag on the first TouchDatas for go once go has no handler left for the event. The entry itself stays in both FingerUtils
-    /// collections.
+    /// Clears the flag on the first TouchDatas for go once go has no handler left for the event. The
+    /// entry itself stays in both FingerUtils collections.
     /// </summary>
     public static void OnTouchListenerRemoving(string eventType, GameObject go) {
         if (FingerUtils.dicListener_TouchDatas != null) {

@@ -82,8 +82,6 @@ namespace UnityEngine
 		public Shader shader;
 		public Material(Shader shader) { this.shader = shader; name = shader == null ? "" : shader.name; }
 		public Material(Material source) { shader = source.shader; name = source.name; props = new Dictionary<string, object>(source.props); }
-		// Unity no longer builds a shader from source: the material gets the error shader.
-		public Material(string contents) { shader = Shader.Find("Hidden/InternalErrorShader"); }
 
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
