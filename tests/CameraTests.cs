@@ -22,12 +22,18 @@ public class CameraTests
 	// search ("from" as the app sends it) and its data, resources from the test folder.
 	static Session Theme(string from, params string[] settings)
 	{
+		return ThemeOf(File.ReadAllText(Path.Combine(Dir, "theme.json")), from, settings);
+	}
+
+	// The same with the given theme data (DIR stands for the test folder).
+	static Session ThemeOf(string theme, string from, params string[] settings)
+	{
 		var s = Camera();
 		s.Send("ISARCamera", "SetThemeResourceFolder", Dir);
 		for (int i = 0; i < settings.Length; i += 2) s.Send("ISARCamera", settings[i], settings[i + 1]);
 		s.Send("ISARCamera", "StartThemeFromSearch", "320&213&demo&" + from);
 		s.Wait(0.5f);
-		s.Send("ARTheme(Clone)", "LoadThemeData", File.ReadAllText(Path.Combine(Dir, "theme.json")).Replace("DIR", Dir));
+		s.Send("ARTheme(Clone)", "LoadThemeData", theme.Replace("DIR", Dir));
 		s.Wait(1f);
 		return s;
 	}
@@ -190,13 +196,7 @@ public class CameraTests
 		Assert.Empty(s.Errors);
 
 		// a page bundle that can't be had: the page loads its widgets from the folder all the same
-		s = Camera();
-		s.Send("ISARCamera", "SetThemeResourceFolder", Dir);
-		s.Send("ISARCamera", "UseAssetBundle", "true");
-		s.Send("ISARCamera", "StartThemeFromSearch", "320&213&demo&0");
-		s.Wait(0.5f);
-		s.Send("ARTheme(Clone)", "LoadThemeData", File.ReadAllText(Path.Combine(Dir, "theme.json")).Replace("DIR/page.bundle", "DIR/none.bundle").Replace("DIR", Dir));
-		s.Wait(1f);
+		s = ThemeOf(File.ReadAllText(Path.Combine(Dir, "theme.json")).Replace("DIR/page.bundle", "DIR/none.bundle"), "0", "UseAssetBundle", "true");
 		Assert.Equal(1, (int)Texture(s, s.Find("w1").transform.GetChild(0).gameObject).width);
 		Assert.Contains("ISARThemeStatus(6)", s.Calls);
 	}

@@ -3,12 +3,13 @@ using Xunit;
 
 public class WeatherTests
 {
-	// The weather bundle (all effect names), then weather 2 (Sunny) as the app asks for it.
-	static Session Started()
+	// The weather bundle (all effect names), then weather 2 (Sunny) as the app asks for it; or what
+	// follows the bundle in InitWeather's argument.
+	static Session Started(string then = "*2")
 	{
 		var s = new Session();
 		s.Frame();
-		s.Send("ISARCamera", "InitWeather", "file://" + Session.TestData("weather/weather.bundle") + "*2");
+		s.Send("ISARCamera", "InitWeather", "file://" + Session.TestData("weather/weather.bundle") + then);
 		s.Wait(0.2f);
 		return s;
 	}
@@ -89,20 +90,14 @@ public class WeatherTests
 	[Fact]
 	public void AWeatherMissingFromTheBundleShowsNothingAndABundleLoadedWithoutOneSurvivesAPause()
 	{
-		var s = new Session();
-		s.Frame();
-		s.Send("ISARCamera", "InitWeather", "file://" + Session.TestData("weather/weather.bundle") + "*0*vfx_Overcast,vfx_Missing,vfx_Sunny");
-		s.Wait(0.2f);
+		var s = Started("*0*vfx_Overcast,vfx_Missing,vfx_Sunny");
 		s.Send("ISARCamera", "SwitchWeather", "1");
 		s.Send("ISARCamera", "SwitchWeather", "2");
 		Assert.NotNull(s.Find("vfx_Sunny(Clone)"));
 		Assert.Empty(s.Errors);
 
 		// no weather asked for: the app goes to the background and back, then asks for one
-		s = new Session();
-		s.Frame();
-		s.Send("ISARCamera", "InitWeather", "file://" + Session.TestData("weather/weather.bundle") + "*-1");
-		s.Wait(0.2f);
+		s = Started("*-1");
 		s.Pause(true);
 		s.Pause(false);
 		s.Wait(0.2f);
