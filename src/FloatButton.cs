@@ -46,13 +46,13 @@ public class FloatButton
         }
         if (actionType == ActionType.TRIGGER && buttonActionDic.Contains("triggers"))
         {
-            JsonData triggersJsondata = (JsonData)buttonAction["triggers"];
+            JsonData triggersJsondata = buttonAction["triggers"];
             if (triggersJsondata.IsArray && triggersJsondata.Count > 0)
             {
                 buttonTriggerArray = new List<TriggerAction>();
                 for (int index = 0; index < triggersJsondata.Count; index++)
                 {
-                    JsonData arrayTriggerData = (JsonData)triggersJsondata[index];
+                    JsonData arrayTriggerData = triggersJsondata[index];
                     if (arrayTriggerData != null)
                     {
                         TriggerAction trigger = new TriggerAction();

@@ -28,7 +28,7 @@ public class ISARPageDerivedManager : ISARPageManager
 		Bounds themeBounds = go.GetComponent<Renderer>().bounds;
 
 		for(int i = 0; i < 3; i ++){
-			GameObject dialog = (GameObject)GameObject.Instantiate(widgetRObject);
+			GameObject dialog = GameObject.Instantiate(widgetRObject);
 			dialog.transform.parent = this.transform;
 			if(ISARThemeDerivedManager.Instance.isChangeWithTrackingStatus)
 			{

@@ -205,11 +205,11 @@ public abstract class ISARPageManager : MonoBehaviour
 					for(int j=0;j<groupAnimation.widgetAnimationGroup.Count;j++){
 						WidgetBaseAnimation ani = groupAnimation.widgetAnimationGroup[j];
 						if (ani.animationType == AnimationType.SCALE) {
-								if((int)moveType < 1){
+								if(moveType < MoveType.MOVE_SCALE){
 									moveType = MoveType.MOVE_SCALE;
 								}
 						} else if(ani.animationType == AnimationType.ROTATE){
-								if((int)moveType < 2){
+								if(moveType < MoveType.MOVE_ROTATE_SCALE){
 									moveType = MoveType.MOVE_ROTATE_SCALE;
 								}
 						}
@@ -295,7 +295,7 @@ public abstract class ISARPageManager : MonoBehaviour
 
 						
 			for(int i=widgetsArray.Count;i<widgetCount;i++){
-        	    GameObject widgetObject = (GameObject)Object.Instantiate(widgetRObject);				
+        	    GameObject widgetObject = Object.Instantiate(widgetRObject);				
 				yield return widgetObject;
 				widgetObject.transform.parent = this.transform;                //设置父对象为Page
 				ISARWidgetManager widgetManager=widgetObject.GetComponent<ISARWidgetManager>();

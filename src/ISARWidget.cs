@@ -116,8 +116,7 @@ public class ISARWidget
         var widgetDataDic = widgetData as IDictionary;
         widgetID = (string) widgetData["widget_id"];
         //获取类型
-        int type = (int) widgetData["media_type"];
-        widgetType = (Widget_Type) type;
+        widgetType = (Widget_Type) (int) widgetData["media_type"];
         if (widgetType == Widget_Type.PICTURE)
         {
             widgetType = Widget_Type.IMAGE;
@@ -135,8 +134,7 @@ public class ISARWidget
                 if (widgetActionDataDic.Contains("type"))
                 {
                     hasActiontype = true;
-                    int actionType = (int) widgetAction["type"];
-                    widgetActionType = (ActionType) actionType;
+                    widgetActionType = (ActionType) (int) widgetAction["type"];
                 }
             }
         }
@@ -146,8 +144,7 @@ public class ISARWidget
         {
             if (widgetType == Widget_Type.IMAGE || widgetType == Widget_Type.GIFIMAGE)
             {
-                int actionType = (int) widgetData["type"];
-                widgetActionType = (ActionType) actionType;
+                widgetActionType = (ActionType) (int) widgetData["type"];
             }
         }
 
@@ -158,7 +155,7 @@ public class ISARWidget
             if (widgetDataDic.Contains("type"))
             {
                 int realType = (int) widgetData["type"];
-                if (realType == 16)
+                if (realType == (int) ActionType.REDPACKET)
                 {
                     widgetType = Widget_Type.REDPACKET;
                 }
@@ -388,18 +385,18 @@ public class ISARWidget
                             yield return videoRequest;
                             if (videoRequest.error == null)
                             {
-                                string md5Temp;
+                                string savePath;
                                 if (i == 0)
                                 {
-                                    md5Temp = MyISARUnity.GetResourceSavePath(videoMd5, downloadURL);
-                                    resourceURL = md5Temp;
+                                    savePath = MyISARUnity.GetResourceSavePath(videoMd5, downloadURL);
+                                    resourceURL = savePath;
                                 }
                                 else
                                 {
-                                    md5Temp = MyISARUnity.GetResourceSavePath(alpha_md5, downloadURL);
-                                    alphaVideoURL = md5Temp;
+                                    savePath = MyISARUnity.GetResourceSavePath(alpha_md5, downloadURL);
+                                    alphaVideoURL = savePath;
                                 }
-                                MyISARUnity.WriteDataToFile(md5Temp, videoRequest.bytes);
+                                MyISARUnity.WriteDataToFile(savePath, videoRequest.bytes);
                                 loadError = string.Empty;
                             }
                             else
@@ -463,8 +460,7 @@ public class ISARWidget
                     IDictionary lightDic = lightData as IDictionary;
                     if (lightDic.Contains("intensity"))
                     {
-                        double intensity = (double)lightData["intensity"];
-                        lightIntensity = (float)intensity;
+                        lightIntensity = (float)(double)lightData["intensity"];
                     }
                 }
                 if (modelAssetBundle != null)
@@ -495,8 +491,8 @@ public class ISARWidget
                             modelName = modelName.Remove(modelName.LastIndexOf('.'));//去除.fbx或.unity3d后缀
                             if (modelName.Contains("/"))
                             {
-                                string[] ttttt = modelName.Split('/');
-                                modelName = ttttt[ttttt.Length - 1];
+                                string[] pathParts = modelName.Split('/');
+                                modelName = pathParts[pathParts.Length - 1];
                             }
 
                             if (modelAssetBundle.Contains(modelName))
@@ -827,8 +823,7 @@ public class ISARWidget
             case Widget_Type.LIGHT:
                 widgetObject = new GameObject();
                 lightType = (int)widgetData["light_type"];
-                double intensity2 = (double)widgetData["intensity"];
-                lightIntensity = (float)intensity2;
+                lightIntensity = (float)(double)widgetData["intensity"];
                 Texture2D lightCookieTexture = null;
                 widgetObject.AddComponent<Light>();
                 widgetObject.GetComponent<Light>().color = new Color(1, 1, 1, 1);
@@ -912,8 +907,7 @@ public class ISARWidget
                 }
             }
             if(!bHasAppears && widgetDataDic.Contains("defaultAppears")){
-                JsonData jdTemp = JsonMapper.ToObject("[" + widgetData["defaultAppears"].ToJson() + "]");
-                appearsAnimations = jdTemp;
+                appearsAnimations = JsonMapper.ToObject("[" + widgetData["defaultAppears"].ToJson() + "]");
             }
 
             //初始化widget进场动效
@@ -1075,20 +1069,19 @@ public class ISARWidget
             IDictionary widgetActionDataDic = widgetAction as IDictionary;
             if (widgetActionDataDic.Contains("triggers"))
             {
-                JsonData triggersJsondata = (JsonData)widgetAction["triggers"];
+                JsonData triggersJsondata = widgetAction["triggers"];
                 if (triggersJsondata.IsArray && triggersJsondata.Count > 0)
                 {
                     widgetTriggerArray = new List<TriggerAction>();
                     for (int index = 0; index < triggersJsondata.Count; index++)
                     {
-                        JsonData arrayTriggerData = (JsonData)triggersJsondata[index];
+                        JsonData arrayTriggerData = triggersJsondata[index];
                         if (arrayTriggerData != null)
                         {
                             TriggerAction trigger = new TriggerAction();
                             if (((IDictionary)arrayTriggerData).Contains("widget_id"))
                             {
-                                string widgetIDTemRrigger = (string)arrayTriggerData["widget_id"];
-                                trigger.triggerWidgetID = widgetIDTemRrigger;
+                                trigger.triggerWidgetID = (string)arrayTriggerData["widget_id"];
                             }
                             WidgetGroupAnimation widgetTriggerAnimation = new WidgetGroupAnimation();
                             widgetTriggerAnimation.LoadGroupAnimation(arrayTriggerData);
@@ -1137,8 +1130,8 @@ public class ISARWidget
             case Widget_Type.MODEL:
                 if (modelObject == null)
                 {
-                    IDictionary cdic = widgetAllData as IDictionary;
-                    if (cdic.Contains("model_file_md5"))
+                    IDictionary widgetAllDataDic = widgetAllData as IDictionary;
+                    if (widgetAllDataDic.Contains("model_file_md5"))
                     {
                         if (widgetAllData["model_file_md5"] != null && !((string) widgetAllData["model_file_md5"]).Equals(string.Empty))
                         {
@@ -1159,7 +1152,7 @@ public class ISARWidget
                     {
                         modelAssetBundle = modelRequest.assetBundle;
 
-                        if (cdic.Contains("model_file_md5"))
+                        if (widgetAllDataDic.Contains("model_file_md5"))
                         {
                             if (widgetAllData["model_file_md5"] != null && !((string) widgetAllData["model_file_md5"]).Equals(string.Empty))
                             {
@@ -1175,8 +1168,8 @@ public class ISARWidget
                                 modelName = modelName.Remove(modelName.LastIndexOf('.'));
                                 if (modelName.Contains("/"))
                                 {
-                                    string[] ttttt = modelName.Split('/');
-                                    modelName = ttttt[ttttt.Length - 1];
+                                    string[] pathParts = modelName.Split('/');
+                                    modelName = pathParts[pathParts.Length - 1];
                                 }
                                 if (modelAssetBundle.Contains(modelName))
                                 {

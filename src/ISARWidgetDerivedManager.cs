@@ -397,14 +397,13 @@ public class ISARWidgetDerivedManager: ISARWidgetManager
                 IDictionary widget_action_data_dictionary_type1 = widget.widgetActionData.EnsureDictionary();
                 if (!widget_action_data_dictionary_type1.Contains("type"))
                 {
-                    int old_type = (int)widget.widgetActionType;
-                    widget.widgetActionData["type"] = old_type;
+                    widget.widgetActionData["type"] = (int)widget.widgetActionType;
                 }
                 StartCoroutine(ActiveTouchAction(widget.widgetActionData.ToJson()));
                 break;
 
         case ActionType.NOWDIGETS_ACTION:
-				int type = 19;
+				int type = (int)ActionType.NOWDIGETS_ACTION;
 
 				String strTemp = "{\"url\": \"\", \"type\": " + type + "}";
                 StartCoroutine(ActiveTouchAction(strTemp));

@@ -196,7 +196,7 @@ public abstract class ISARWidgetManager : MonoBehaviour
 				
 				if(musicRequest.error == null)
 				{
-					actionGroupAnimation.soundEffectClip = musicRequest.audioClip as AudioClip;
+					actionGroupAnimation.soundEffectClip = musicRequest.audioClip;
 					if(actionGroupAnimation.soundEffectClip != null)
 					{
 						if(MyISARUnity.URLIsRemote(resourcePath))
@@ -496,7 +496,7 @@ public abstract class ISARWidgetManager : MonoBehaviour
 				{
 					if(widget.widgetType != Widget_Type.MUSIC || !widget.isInitMusic)
 					{
-						widget.widgetObject = Instantiate(widget.widgetObject) as GameObject;
+						widget.widgetObject = Instantiate(widget.widgetObject);
 					}
 					else
 					{
@@ -510,7 +510,7 @@ public abstract class ISARWidgetManager : MonoBehaviour
 				{
 					MyISARUnity.isShowShadow = true;
 					UtilDebug.Log("widget.widgetObject 00: "+(widget.widgetObject==null));
-					widget.widgetObject = Instantiate(widget.widgetObject) as GameObject;
+					widget.widgetObject = Instantiate(widget.widgetObject);
 					UtilDebug.Log("widget.widgetObject 2: ");
 					if(widget.widgetObject.transform.localScale!=Vector3.zero)
 					{
@@ -1558,7 +1558,7 @@ public abstract class ISARWidgetManager : MonoBehaviour
 		}
 		
 		gameObject.name = widget.widgetID;
-		widget.widgetObject = Instantiate(widget.widgetObject) as GameObject;
+		widget.widgetObject = Instantiate(widget.widgetObject);
 		widget.widgetObject.transform.parent = this.transform;
 		
 		gameObject.transform.localEulerAngles = widget.widgetRootRotate;
