@@ -116,9 +116,9 @@ public class ISARThemeDerivedManager : ISARThemeManager
             {
                 ISARWidgetManager manager = pageItemObjects[j].GetComponent<ISARWidgetManager>();
                 if ((manager.widget.widgetObject != null) && manager.widget.widgetType == Widget_Type.MUSIC) {
-                    ISARMusicPlayer M = manager.widget.widgetObject.GetComponent<ISARMusicPlayer>();
-                    if (M != null) {
-                        M.OnApplicationPause (pause);
+                    ISARMusicPlayer musicPlayer = manager.widget.widgetObject.GetComponent<ISARMusicPlayer>();
+                    if (musicPlayer != null) {
+                        musicPlayer.OnApplicationPause (pause);
                     }
                 }
             }
@@ -270,23 +270,23 @@ public class ISARThemeDerivedManager : ISARThemeManager
             {
                 if (continueMusicObjects[i]!=null)
                 {
-                    ISARMusicPlayer M = continueMusicObjects[i].GetComponent<ISARMusicPlayer>();
-                    if ((M != null) && M.gameObject != null && !M.gameObject.activeInHierarchy)
+                    ISARMusicPlayer musicPlayer = continueMusicObjects[i].GetComponent<ISARMusicPlayer>();
+                    if ((musicPlayer != null) && musicPlayer.gameObject != null && !musicPlayer.gameObject.activeInHierarchy)
                     {
                         if (!isPause)
                         {
-                            if (M.oldPlayStatus == MusicPlayStatus.PLAYING)
+                            if (musicPlayer.oldPlayStatus == MusicPlayStatus.PLAYING)
                             {
-                                M.Play();
-                                M.oldPlayStatus = MusicPlayStatus.PAUSED;
+                                musicPlayer.Play();
+                                musicPlayer.oldPlayStatus = MusicPlayStatus.PAUSED;
                             }
                         }
                         else
                         {
-                            if (M.playStatus == MusicPlayStatus.PLAYING)
+                            if (musicPlayer.playStatus == MusicPlayStatus.PLAYING)
                             {
-                                M.oldPlayStatus = M.playStatus;
-                                M.Pause();
+                                musicPlayer.oldPlayStatus = musicPlayer.playStatus;
+                                musicPlayer.Pause();
                             }
                         }
                     }
@@ -299,15 +299,15 @@ public class ISARThemeDerivedManager : ISARThemeManager
 
     public void AudioPlayerDidFinish(string url)
     {
-        ISARMusicPlayer[] findObjModes = FindObjectsOfType<ISARMusicPlayer>();
-        if (findObjModes != null && findObjModes.Length > 0)
+        ISARMusicPlayer[] musicPlayers = FindObjectsOfType<ISARMusicPlayer>();
+        if (musicPlayers != null && musicPlayers.Length > 0)
         {
-            for (int k = 0; k < findObjModes.Length; k++)
+            for (int k = 0; k < musicPlayers.Length; k++)
             {
-                ISARMusicPlayer M = findObjModes[k];
-                if (M && M.musicURLString.Equals(url))
+                ISARMusicPlayer musicPlayer = musicPlayers[k];
+                if (musicPlayer && musicPlayer.musicURLString.Equals(url))
                 {
-                    M.PlayerDidPlayFinished();
+                    musicPlayer.PlayerDidPlayFinished();
                     break;
                 }
             }
@@ -498,14 +498,14 @@ public class ISARThemeDerivedManager : ISARThemeManager
 
     public void ProcessModelAnimationAction(JsonData actionData)
     {
-        IDictionary textureChangeDict = actionData.EnsureDictionary();
-        if (textureChangeDict.Contains("widget_id") &&
-            textureChangeDict.Contains("select_animation"))
+        IDictionary actionDict = actionData.EnsureDictionary();
+        if (actionDict.Contains("widget_id") &&
+            actionDict.Contains("select_animation"))
         {
             string widgetID = (string)actionData["widget_id"];
             int actionIndex = int.Parse(actionData["select_animation"].ToString());
             int loopType = 0;
-            if(textureChangeDict.Contains("looptype")){
+            if(actionDict.Contains("looptype")){
                 loopType = (int)actionData["looptype"];
             }
             GameObject[] findObjects = GameObject.FindGameObjectsWithTag("3D");
@@ -641,10 +641,10 @@ public class ISARThemeDerivedManager : ISARThemeManager
 
         //// 下面是求出(0,0,0)到1米多点的距离
         Camera cameraTemp = ISARDerivedBehaviour.Instance.cameraObject;
-        Vector2 v2 = MyISARUnity.arThemeSize;
+        Vector2 themeSize = MyISARUnity.arThemeSize;
 
 
-        float yHeight = cameraTemp.projectionMatrix.m00 * v2.x * 5.0f / 0.765625f;
+        float yHeight = cameraTemp.projectionMatrix.m00 * themeSize.x * 5.0f / 0.765625f;
         UtilDebug.Log("ResetPoint yHeight =" + yHeight);
 		RaycastHit hit;
 		hit = new RaycastHit();
@@ -652,9 +652,8 @@ public class ISARThemeDerivedManager : ISARThemeManager
 
 
 		Vector3 addV = Vector3.zero;
-		float val = yHeight;
 
-		addV = ray.GetPoint (Mathf.Abs(val));
+		addV = ray.GetPoint (Mathf.Abs(yHeight));
         //iTween
         iTween.MoveTo(ARroot, iTween.Hash("position", ARroot.transform.position - addV + gameObject.transform.localPosition, "easeType", "easeOutQuad", "time", 0.5f));
 
@@ -695,8 +694,7 @@ public class ISARThemeDerivedManager : ISARThemeManager
 		hit = new RaycastHit();
 		Ray ray = Camera.main.ScreenPointToRay (new Vector2 (Screen.width / 2, Screen.height / 2));
 		Vector3 addV = Vector3.zero;
-		float val = fDis;
-		addV =  ray.GetPoint (Mathf.Abs(val));
+		addV =  ray.GetPoint (Mathf.Abs(fDis));
 		if (bAnim)
 		{
 			iTween.MoveTo(ARroot, iTween.Hash("position", ARroot.transform.position - addV + gameObject.transform.localPosition, "easeType", "easeOutQuad", "time", 0.5f));
@@ -830,23 +828,23 @@ public class ISARThemeDerivedManager : ISARThemeManager
         int width = 0;
         int height = 0;
         byte[] icon = null;
-        JsonData zipperList = JsonMapper.ToObject(data);
-        IDictionary dict = zipperList.EnsureDictionary();
+        JsonData imageData = JsonMapper.ToObject(data);
+        IDictionary dict = imageData.EnsureDictionary();
         if (dict.Contains("width"))
         {
-            width = int.Parse(zipperList["width"].ToString());
+            width = int.Parse(imageData["width"].ToString());
         }
         if (dict.Contains("height"))
         {
-            height = int.Parse(zipperList["height"].ToString());
+            height = int.Parse(imageData["height"].ToString());
         }
         if (dict.Contains("icon"))
         {
-            icon = Convert.FromBase64String(zipperList["icon"].ToString());
+            icon = Convert.FromBase64String(imageData["icon"].ToString());
         }
 
-        Texture2D value = UnityToPlatform.textureWithPtrA(icon, width, height, false);
-        currentPageGameObject.GetComponent<ISARPageDerivedManager>().AddWatchComponentShow(value);
+        Texture2D iconTexture = UnityToPlatform.textureWithPtrA(icon, width, height, false);
+        currentPageGameObject.GetComponent<ISARPageDerivedManager>().AddWatchComponentShow(iconTexture);
     
     }
 
@@ -896,10 +894,10 @@ public class ISARThemeDerivedManager : ISARThemeManager
 	/// <summary>
 	/// 3.5.0 跟跟踪状态同步显示和隐藏主题动效
 	/// </summary>
-	/// <param name="b">If set to <c>true</c> b.</param>
-	public void ThemeShowAndHide(bool b)
+	/// <param name="show">If set to <c>true</c> show.</param>
+	public void ThemeShowAndHide(bool show)
 	{
-        if (b)
+        if (show)
         {
             //show
             if (isChangeWithTrackingStatus)
@@ -916,11 +914,11 @@ public class ISARThemeDerivedManager : ISARThemeManager
                 gameObject.transform.localPosition += -addV;
             }
         }
-		isChangeWithTrackingStatus = !b;
+		isChangeWithTrackingStatus = !show;
 		if(currentPageGameObject != null && currentPageGameObject.GetComponent<ISARPageManager> () != null
 			&& currentPageGameObject.GetComponent<ISARPageManager> ().allWidgetLoaded)
 		{
-			StopAllRenderSound (!b  + ""); 
+			StopAllRenderSound (!show  + ""); 
 		}
 	}
 

@@ -158,7 +158,6 @@ public abstract class ISARThemeManager : MonoBehaviour
 
                     //up and down dirction
                     Vector2 cur_position = touch.position;
-                    float offset = Mathf.Abs(cur_position.y - mTouchStartPos.y);
                     bool upDirction = cur_position.y - mTouchStartPos.y > 0 ? true : false;
 
                     ISARPageManager.MoveType moveType = currentPageGameObject.GetComponent<ISARPageManager>().moveType;
@@ -177,7 +176,7 @@ public abstract class ISARThemeManager : MonoBehaviour
                                 showMoveAction = true;
                         }
                             
-                        if ((int)moveType >= (int)ISARPageManager.MoveType.MOVE_SCALE && showMoveAction) {
+                        if (moveType >= ISARPageManager.MoveType.MOVE_SCALE && showMoveAction) {
                             //calculate the scorll offset, and scale, if it is bigger than 1, we should recale these
                             float percentage = 1-Mathf.Abs(moveOffset) / 10;
                                 percentage = Mathf.Max(percentage,0.9f);
@@ -265,14 +264,11 @@ public abstract class ISARThemeManager : MonoBehaviour
     public void LoadThemeData(string animationInfomationString)
     {
         UtilDebug.Log("LoadThemeData animationInfomationString  : " + animationInfomationString);
-        JsonData rootData;
         
-        string animation_info = animationInfomationString;
-        if (animation_info != null)
+        if (animationInfomationString != null)
         {
             UnityToPlatform.U2PIASRThemeStatus(ARThemeStatus.STATUS_LOAD_INFOMATION);
-            rootData = JsonMapper.ToObject(animation_info);
-            this.themeData = rootData;
+            this.themeData = JsonMapper.ToObject(animationInfomationString);
 
             this.LoadPageInfo();
             this.LoadPage(0);
@@ -291,14 +287,12 @@ public abstract class ISARThemeManager : MonoBehaviour
 
         if (dictionary.Contains("turning_loop"))
         {
-            bool looping = (bool)jsonData["turning_loop"];
-            pagingLoop = looping;
+            pagingLoop = (bool)jsonData["turning_loop"];
         }
 
         if (dictionary.Contains("ar_img_size"))
         {
-            string avatarImageSize = (string)jsonData["ar_img_size"];
-            MyISARUnity.ResolvingThemeARImageSize(avatarImageSize);
+            MyISARUnity.ResolvingThemeARImageSize((string)jsonData["ar_img_size"]);
         }
 
         // recognized image angle
@@ -431,7 +425,6 @@ public abstract class ISARThemeManager : MonoBehaviour
         string resourceMD5 = (string)themePictureData["ar_md5"];
         themeImageURL = MyISARUnity.ResourceURLLocal(resourceMD5);
 
-        IDictionary dataDic = themePictureData;
         if (!MyISARUnity.themeImageHidden)
         {
             //check has contains java_resource_path first
@@ -537,8 +530,8 @@ public abstract class ISARThemeManager : MonoBehaviour
                 {
                     float width2 = MyISARUnity.arThemeSize.x / 0.75f;
                     float height2 = MyISARUnity.arThemeSize.y / 0.75f;
-                    float y11 = width2 / height2 - ((float)Screen.width) / ((float)Screen.height);
-                    if (y11 > 0)
+                    float aspectDiff = width2 / height2 - ((float)Screen.width) / ((float)Screen.height);
+                    if (aspectDiff > 0)
                     {
                         float width3 = width2 * Screen.height / Screen.width;
                         float height3 = width2 * width3 / height2;
@@ -726,8 +719,8 @@ public abstract class ISARThemeManager : MonoBehaviour
             //pre-load the page which after the current page
             if (pageManager.pageIndex + 1 < pageCount && pagesArray.Count < pageCount)
             {
-                ISARPageManager pageManager2 = GetPageManagerWithPageID(GetPageIDWithPageIndex(pageManager.pageIndex + 1) + string.Empty);
-                if (pageManager2 == null) {
+                ISARPageManager nextPageManager = GetPageManagerWithPageID(GetPageIDWithPageIndex(pageManager.pageIndex + 1) + string.Empty);
+                if (nextPageManager == null) {
                     LoadPage(pageManager.pageIndex + 1);
                 }
             }
@@ -753,15 +746,15 @@ public abstract class ISARThemeManager : MonoBehaviour
         if (mThemeImageIsLoad && themePlane != null)
         {
             //must in 2d mode
-            bool state = true;
+            bool isImageTrackMode = true;
             if (YXSLAMVARManager.ISARGetTrackMode() != TrackMode.IMAGE)
             {
-                state = false;
+                isImageTrackMode = false;
             }
 
             if (!MyISARUnity.themeImageHidden)
             {
-                if (state)
+                if (isImageTrackMode)
                 {
                     themePlane.SetActive(appear);
                 }
@@ -882,8 +875,7 @@ public abstract class ISARThemeManager : MonoBehaviour
         }
         else
         {
-            string pageID = pageIDsArray[page_index];
-            return pageID;
+            return pageIDsArray[page_index];
         }
     }
 
@@ -891,8 +883,8 @@ public abstract class ISARThemeManager : MonoBehaviour
     {
         for (int i = 0; i < pagesArray.Count; i++)
         {
-            GameObject obj = pagesArray[i];
-            ISARPageManager pageManager = obj.GetComponent<ISARPageManager>();
+            GameObject pageObj = pagesArray[i];
+            ISARPageManager pageManager = pageObj.GetComponent<ISARPageManager>();
             if (pageManager && pageManager.pageID.Equals(page_id))
             {
                 return pageManager;
@@ -905,8 +897,8 @@ public abstract class ISARThemeManager : MonoBehaviour
     {
         for (int i = 0; i < pagesArray.Count; i++)
         {
-            GameObject obj = pagesArray[i];
-            ISARPageManager pageManager = obj.GetComponent<ISARPageManager>();
+            GameObject pageObj = pagesArray[i];
+            ISARPageManager pageManager = pageObj.GetComponent<ISARPageManager>();
             if (pageManager && pageManager.pageIndex == currentPage)
             {
                 return pageManager;
@@ -917,10 +909,10 @@ public abstract class ISARThemeManager : MonoBehaviour
 
     protected GameObject CurrentPageObject() {
         for (int i = 0; i < pagesArray.Count; i++) {
-            GameObject obj = pagesArray[i];
-            ISARPageManager pageManager = obj.GetComponent<ISARPageManager>();
+            GameObject pageObj = pagesArray[i];
+            ISARPageManager pageManager = pageObj.GetComponent<ISARPageManager>();
             if (pageManager && pageManager.pageIndex == currentPage) {
-                return obj;
+                return pageObj;
             }
         }
         return null;

@@ -49,8 +49,7 @@ public class WidgetGroupAnimation
 			if (musicType == MusicType.MUSICTYPE_CUSTOM) {
 				if (idict.Contains ("md5") && groupAnimationData ["md5"] != null
 					&& !((string)groupAnimationData ["md5"]).Equals (string.Empty)) {
-					string md5 = (string)groupAnimationData ["md5"];
-					soundEffectURL = md5;
+					soundEffectURL = (string)groupAnimationData ["md5"];
 				} else {
 					musicType = MusicType.MUSICTYPE_NONE;
 				}
