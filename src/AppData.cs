@@ -7,13 +7,9 @@
 using System;
 
 public delegate void CallbackTouchEvent();
-/// <summary>
-/// In these generic delegates, GameObject is only a type-parameter name and not UnityEngine's
-/// GameObject, so any argument type can be bound.
-/// </summary>
-public delegate void CallbackTouchEvent<GameObject>(GameObject arg1);
-public delegate void CallbackTouchEvent<GameObject, U>(GameObject arg1, U arg2);
-public delegate void CallbackTouchEvent<GameObject, U, V>(GameObject arg1, U arg2, V arg3);
+public delegate void CallbackTouchEvent<T>(T arg1);
+public delegate void CallbackTouchEvent<T, U>(T arg1, U arg2);
+public delegate void CallbackTouchEvent<T, U, V>(T arg1, U arg2, V arg3);
 //red-packet game event callback (EventManager)
 public delegate void EventHandler(object obj);
 

@@ -16,10 +16,7 @@ public class EventManager
         // later calls for that type are ignored, and removal drops the whole entry.
         if (eventHs != null && !dict.ContainsKey(type))
         {
-            EventHandler handler = null;
-            handler += eventHs;
-
-            dict[type] = handler;
+            dict[type] = eventHs;
         }
     }
 

@@ -47,23 +47,23 @@ public class FingerUtils : MonoBehaviour
     {
         for (int i = 0; i < dicListener_TouchDatas.Count; i++)
         {
-            var obj = dicListener_TouchDatas[i];
-            if (obj != null && obj.go != null && obj.go != MessengerTouch.FULL_SCREEN_TOUCH_GO)
+            var td = dicListener_TouchDatas[i];
+            if (td != null && td.go != null && td.go != MessengerTouch.FULL_SCREEN_TOUCH_GO)
             {
-                if (obj.bCanTouch)
+                if (td.bCanTouch)
                 {
                     if (MyISARUnity.iTypeFingerControl == 1)
                     {
-                        ScaleAndDragMILANIX(obj.go, obj);
-                        RotateMILANIX(obj.go, obj);
+                        ScaleAndDragMILANIX(td.go, td);
+                        RotateMILANIX(td.go, td);
                     }
                     else
                     {
-                        ScaleAndRota(obj.go, obj);
-                        Drag(obj.go, obj);
+                        ScaleAndRota(td.go, td);
+                        Drag(td.go, td);
                     }
                 }
-                ClickUtil(obj.go, obj);
+                ClickUtil(td.go, td);
             }
         }
 
@@ -419,7 +419,7 @@ public class FingerUtils : MonoBehaviour
 
     IEnumerator CheckDouble(GameObject go, TouchDatas td)
     {
-        yield return new WaitForSeconds(0.3f);
+        yield return new WaitForSeconds(TouchDatas.deltaTimeDouble);
         if (td.clickTimes == 1)
         {
             td.clickTimes = 0;
@@ -434,7 +434,7 @@ public class FingerUtils : MonoBehaviour
         float fBeginTime = Time.time;
         while (true)
         {
-            if (Time.time - fBeginTime > 0.6f || td.clickStatus == 0)
+            if (Time.time - fBeginTime > TouchDatas.deltaTimeLongClick || td.clickStatus == 0)
             {
                 break;
             }
@@ -453,7 +453,7 @@ public class FingerUtils : MonoBehaviour
         float fBeginTime = Time.time;
         while (true)
         {
-            if (Time.time - fBeginTime > 0.6f || td.clickStatus == 0)
+            if (Time.time - fBeginTime > TouchDatas.deltaTimeLongClick || td.clickStatus == 0)
             {
                 break;
             }

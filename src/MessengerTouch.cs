@@ -212,8 +212,7 @@ internal static class MessengerTouch {
     /// Registers under the shared sentinel object instead of a scene object.
     /// </summary>
     public static void AddListenerFullScreen<T>(string eventType, CallbackTouchEvent<GameObject> handler) {
-        GameObject go = FULL_SCREEN_TOUCH_GO;
-        AddListener<T>(eventType, handler, go);
+        AddListener<T>(eventType, handler, FULL_SCREEN_TOUCH_GO);
     }
     public static void AddListener<T>(string eventType, CallbackTouchEvent<GameObject> handler, GameObject go) {
         if (handler == null) {
@@ -251,8 +250,7 @@ internal static class MessengerTouch {
     /// Removes a handler from the sentinel object's slot.
     /// </summary>
     public static void RemoveListenerFullScreen<T>(string eventType, CallbackTouchEvent<GameObject> handler) {
-        GameObject go = FULL_SCREEN_TOUCH_GO;
-        RemoveListener<T>(eventType, handler, go);
+        RemoveListener<T>(eventType, handler, FULL_SCREEN_TOUCH_GO);
     }
     public static void RemoveListener<T>(string eventType, CallbackTouchEvent<GameObject> handler, GameObject go) {
         if (handler == null) {
@@ -261,7 +259,7 @@ internal static class MessengerTouch {
         OnListenerRemoving(eventType, handler, go);
         // Delegate.Remove takes out the last occurrence of handler, so a handler added twice needs
         // two removals. A null result is pruned by OnListenerRemoved.
-        eventTable[eventType][go] = (CallbackTouchEvent<GameObject>)Delegate.Remove((CallbackTouchEvent<GameObject>)eventTable[eventType][go], handler);
+        eventTable[eventType][go] = (CallbackTouchEvent<GameObject>)Delegate.Remove(eventTable[eventType][go], handler);
         OnListenerRemoved(eventType, go);
         // Runs after the delegate and empty entries are gone.
         OnTouchListenerRemoving(eventType, go);
@@ -274,7 +272,7 @@ internal static class MessengerTouch {
             handler = new CallbackTouchEvent<GameObject, U>(OnCallBack);
         }
         OnListenerRemoving(eventType, handler, go);
-        eventTable[eventType][go] = (CallbackTouchEvent<GameObject, U>)Delegate.Remove((CallbackTouchEvent<GameObject, U>)eventTable[eventType][go], handler);
+        eventTable[eventType][go] = (CallbackTouchEvent<GameObject, U>)Delegate.Remove(eventTable[eventType][go], handler);
         OnListenerRemoved(eventType, go);
         OnTouchListenerRemoving(eventType, go);
     }
@@ -286,7 +284,7 @@ internal static class MessengerTouch {
             handler = new CallbackTouchEvent<GameObject, U, V>(OnCallBack);
         }
         OnListenerRemoving(eventType, handler, go);
-        eventTable[eventType][go] = (CallbackTouchEvent<GameObject, U, V>)Delegate.Remove((CallbackTouchEvent<GameObject, U, V>)eventTable[eventType][go], handler);
+        eventTable[eventType][go] = (CallbackTouchEvent<GameObject, U, V>)Delegate.Remove(eventTable[eventType][go], handler);
         OnListenerRemoved(eventType, go);
         OnTouchListenerRemoving(eventType, go);
     }
