@@ -37,7 +37,7 @@ public abstract class ISARBehaviour : MonoBehaviour
     //isSupportFreeModeReal 是否支持自由模式
     public bool isSupportFreeMode {
         get {
-            if ((int)YXSLAMVARManager.ISARGetTrackMode() == (int)TrackMode.ALL ||
+            if (YXSLAMVARManager.ISARGetTrackMode() == TrackMode.ALL ||
                 YXSLAMVARManager.ISARGetTrackMode() == TrackMode.SLAM) {
                 return true;
             }
@@ -139,7 +139,7 @@ public abstract class ISARBehaviour : MonoBehaviour
     IEnumerator DelayFlipCamera()
     {
         yield return new WaitForEndOfFrame();
-        if (!ISARCamera.Instance.Init((ISARCamera.CameraDirection)(((ISARCameraImpl)ISARCamera.Instance).arCameraDirection == ISARCamera.CameraDirection.CAMERA_FRONT ? ISARCamera.CameraDirection.CAMERA_BACK : ISARCamera.CameraDirection.CAMERA_FRONT)))
+        if (!ISARCamera.Instance.Init(ISARCamera.Instance.arCameraDirection == ISARCamera.CameraDirection.CAMERA_FRONT ? ISARCamera.CameraDirection.CAMERA_BACK : ISARCamera.CameraDirection.CAMERA_FRONT))
         {
             yield break;
         }
@@ -297,7 +297,7 @@ public abstract class ISARBehaviour : MonoBehaviour
         var size = ISARRenderer.Instance.GetVideoTextureInfo();
 
         float camRatio = (size.imageSize.y * Screen.height) / size.imageSize.x;
-        float win_width = Screen.height;
+        float win_height = Screen.height;
 
         if (camRatio != Screen.width)
         {
@@ -305,9 +305,9 @@ public abstract class ISARBehaviour : MonoBehaviour
             m[0] *= xRatio;
         }
 
-        if (win_width != Screen.height)
+        if (win_height != Screen.height)
         {
-            float yRatio = (win_width / Screen.height);
+            float yRatio = (win_height / Screen.height);
 
             m[5] *= yRatio;
         }
@@ -469,7 +469,7 @@ public abstract class ISARBehaviour : MonoBehaviour
             
             if (!((ISARCameraImpl)ISARCamera.Instance).mCameraIsInit)
             {
-                ISARCamera.CameraDirection tCam = (int)((ISARCameraImpl)ISARCamera.Instance).arCameraDirection < (int)ISARCamera.CameraDirection.CAMERA_FRONT ? ISARCamera.CameraDirection.CAMERA_BACK : ISARCamera.CameraDirection.CAMERA_FRONT;
+                ISARCamera.CameraDirection tCam = ISARCamera.Instance.arCameraDirection < ISARCamera.CameraDirection.CAMERA_FRONT ? ISARCamera.CameraDirection.CAMERA_BACK : ISARCamera.CameraDirection.CAMERA_FRONT;
                 StartCoroutine(RequestAndInitCamera_Restart(tCam));
             }
             else

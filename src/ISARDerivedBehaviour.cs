@@ -48,8 +48,7 @@ public class ISARDerivedBehaviour : ISARBehaviour
     /// </summary>
     public void SetThemeImageHidden(string hidden)
     {
-        int _hidden = int.Parse(hidden);
-        MyISARUnity.themeImageHidden = _hidden == 1;
+        MyISARUnity.themeImageHidden = int.Parse(hidden) == 1;
     }
 
     /// <summary>
@@ -294,9 +293,7 @@ public class ISARDerivedBehaviour : ISARBehaviour
     {
         isMakeAnimation = false;
 
-        Camera camera = cameraObject;
-        Vector2 size = MyISARUnity.arThemeSize;
-        float modellPositionY = camera.projectionMatrix.m00 * size.x * 5f / 0.765625f;
+        float modellPositionY = cameraObject.projectionMatrix.m00 * MyISARUnity.arThemeSize.x * 5f / 0.765625f;
 
         gameObject.transform.position = new Vector3(0, modellPositionY, 0);
         // 模型角度
@@ -338,9 +335,7 @@ public class ISARDerivedBehaviour : ISARBehaviour
     private void PlayAnimCamera()
     {
         isMakeAnimation = false;
-        Camera camera = cameraObject;
-        Vector2 size = MyISARUnity.arThemeSize;
-        float modellPositionY = camera.projectionMatrix.m00 * size.x * 5f / 0.765625f;
+        float modellPositionY = cameraObject.projectionMatrix.m00 * MyISARUnity.arThemeSize.x * 5f / 0.765625f;
 
         Vector3 pictureAngle = MyISARUnity.picture_angle;
         if (ISARThemeDerivedManager.Instance)
@@ -433,10 +428,7 @@ public class ISARDerivedBehaviour : ISARBehaviour
     {
         if (ISARThemeDerivedManager.Instance != null && ISARThemeDerivedManager.Instance.gameObject != null)
         {
-            Camera camera = cameraObject;
-            Vector2 size = MyISARUnity.arThemeSize;
-            float modellPositionZ = camera.projectionMatrix.m00 * size.x * 5f / 0.765625f;
-            float modellPositionY = modellPositionZ;
+            float modellPositionY = cameraObject.projectionMatrix.m00 * MyISARUnity.arThemeSize.x * 5f / 0.765625f;
             bool isShowObjectWhenTrackLost = ((ISARThemeDerivedManager.isSupportShowAndHideWithTrackingStatus && MyISARUnity.themeARModelFrom == ThemeARModel.AR_MODE_FROM_SEARCH)
                 || (ISARThemeDerivedManager.isSupportShowAndHideWithTrackingStatus_FromDiscovery && MyISARUnity.themeARModelFrom == ThemeARModel.AR_MODE_FROM_OTHER));
 
@@ -455,9 +447,7 @@ public class ISARDerivedBehaviour : ISARBehaviour
     public void ResetCameraPosition(bool isAnimation)
     {
         isMakeAnimation = false;
-        Camera camera = cameraObject;
-        Vector2 size = MyISARUnity.arThemeSize;
-        float modellPositionY = camera.projectionMatrix.m00 * size.x * 5f / 0.765625f;
+        float modellPositionY = cameraObject.projectionMatrix.m00 * MyISARUnity.arThemeSize.x * 5f / 0.765625f;
         if (isAnimation)
         {
             iTween.MoveTo(this.gameObject, iTween.Hash("position", new Vector3(0, modellPositionY, 0), "easeType", "easeOutQuad", "time", 0.5f));
@@ -489,31 +479,31 @@ public class ISARDerivedBehaviour : ISARBehaviour
             if (this.checkPoints == null)
             {
                 this.checkPoints = new Vector2[25];
-                this.checkPoints[0] = new Vector2((float)(Screen.width / 2), (float)(Screen.height / 2));
-                this.checkPoints[1] = new Vector2((float)(Screen.width / 4), (float)(Screen.height / 4));
-                this.checkPoints[2] = new Vector2((float)(3 * Screen.width / 4), (float)(Screen.height / 4));
-                this.checkPoints[3] = new Vector2((float)(3 * Screen.width / 4), (float)(3 * Screen.height / 4));
-                this.checkPoints[4] = new Vector2((float)(Screen.width / 4), (float)(3 * Screen.height / 4));
-                this.checkPoints[5] = new Vector2((float)(Screen.width / 2), (float)(Screen.height / 4));
-                this.checkPoints[6] = new Vector2((float)(3 * Screen.width / 4), (float)(Screen.height / 2));
-                this.checkPoints[7] = new Vector2((float)(Screen.width / 2), (float)(3 * Screen.height / 4));
-                this.checkPoints[8] = new Vector2((float)(Screen.width / 4), (float)(Screen.height / 2));
-                this.checkPoints[9] = new Vector2((float)(Screen.width / 4), 0f);
-                this.checkPoints[10] = new Vector2((float)(3 * Screen.width / 4), 0f);
-                this.checkPoints[11] = new Vector2((float)Screen.width, (float)(Screen.height / 4));
-                this.checkPoints[12] = new Vector2((float)Screen.width, (float)(3 * Screen.height / 4));
-                this.checkPoints[13] = new Vector2((float)(3 * Screen.width / 4), (float)Screen.height);
-                this.checkPoints[14] = new Vector2((float)(Screen.width / 4), (float)Screen.height);
-                this.checkPoints[15] = new Vector2(0f, (float)(3 * Screen.height / 4));
-                this.checkPoints[16] = new Vector2(0f, (float)(Screen.height / 4));
-                this.checkPoints[17] = new Vector2((float)(Screen.width / 2), 0f);
-                this.checkPoints[18] = new Vector2((float)Screen.width, (float)(Screen.height / 2));
-                this.checkPoints[19] = new Vector2((float)(Screen.width / 2), (float)Screen.height);
-                this.checkPoints[20] = new Vector2(0f, (float)(Screen.height / 2));
+                this.checkPoints[0] = new Vector2(Screen.width / 2, Screen.height / 2);
+                this.checkPoints[1] = new Vector2(Screen.width / 4, Screen.height / 4);
+                this.checkPoints[2] = new Vector2(3 * Screen.width / 4, Screen.height / 4);
+                this.checkPoints[3] = new Vector2(3 * Screen.width / 4, 3 * Screen.height / 4);
+                this.checkPoints[4] = new Vector2(Screen.width / 4, 3 * Screen.height / 4);
+                this.checkPoints[5] = new Vector2(Screen.width / 2, Screen.height / 4);
+                this.checkPoints[6] = new Vector2(3 * Screen.width / 4, Screen.height / 2);
+                this.checkPoints[7] = new Vector2(Screen.width / 2, 3 * Screen.height / 4);
+                this.checkPoints[8] = new Vector2(Screen.width / 4, Screen.height / 2);
+                this.checkPoints[9] = new Vector2(Screen.width / 4, 0f);
+                this.checkPoints[10] = new Vector2(3 * Screen.width / 4, 0f);
+                this.checkPoints[11] = new Vector2(Screen.width, Screen.height / 4);
+                this.checkPoints[12] = new Vector2(Screen.width, 3 * Screen.height / 4);
+                this.checkPoints[13] = new Vector2(3 * Screen.width / 4, Screen.height);
+                this.checkPoints[14] = new Vector2(Screen.width / 4, Screen.height);
+                this.checkPoints[15] = new Vector2(0f, 3 * Screen.height / 4);
+                this.checkPoints[16] = new Vector2(0f, Screen.height / 4);
+                this.checkPoints[17] = new Vector2(Screen.width / 2, 0f);
+                this.checkPoints[18] = new Vector2(Screen.width, Screen.height / 2);
+                this.checkPoints[19] = new Vector2(Screen.width / 2, Screen.height);
+                this.checkPoints[20] = new Vector2(0f, Screen.height / 2);
                 this.checkPoints[21] = new Vector2(0f, 0f);
-                this.checkPoints[22] = new Vector2((float)Screen.width, 0f);
-                this.checkPoints[23] = new Vector2((float)Screen.width, (float)Screen.height);
-                this.checkPoints[24] = new Vector2(0f, (float)Screen.height);
+                this.checkPoints[22] = new Vector2(Screen.width, 0f);
+                this.checkPoints[23] = new Vector2(Screen.width, Screen.height);
+                this.checkPoints[24] = new Vector2(0f, Screen.height);
             }
             return this.checkPoints;
         }

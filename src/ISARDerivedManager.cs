@@ -60,7 +60,7 @@ public class ISARDerivedManager : ISARManager
     /// <param name="parameters"></param>
     public void InitWeather(string parameters)
     {
-        if (((ISARCameraImpl)ISARCamera.Instance).arCameraDirection == ISARCamera.CameraDirection.CAMERA_FRONT)
+        if (ISARCamera.Instance.arCameraDirection == ISARCamera.CameraDirection.CAMERA_FRONT)
         {
             ISARDerivedBehaviour.Instance.SwitchCamera();
         }
@@ -131,13 +131,13 @@ public class ISARDerivedManager : ISARManager
     public void PlayWeatherSound(string parameters)
     {
         string[] paraArray = parameters.Split('*');
-        string value = paraArray[0];
-        string value2 = paraArray[1];
+        string playString = paraArray[0];
+        string stopSoundString = paraArray[1];
 
         ISARWeatherController weatherController = this.gameObject.GetComponent<ISARWeatherController>();
         if (weatherController)
         {
-            weatherController.PlayEffectSound(value.Contains("true"), bool.Parse(value2));
+            weatherController.PlayEffectSound(playString.Contains("true"), bool.Parse(stopSoundString));
         }
     }
     public void DestroyWeather()
@@ -240,18 +240,15 @@ public class ISARDerivedManager : ISARManager
     public void ARThemeIsSupportMove(string parameters)
     {
        
-        bool value = bool.Parse(parameters);
-        MyISARUnity.fingerIsCanDrag = value;
+        MyISARUnity.fingerIsCanDrag = bool.Parse(parameters);
     }
     public void ARThemeIsSupportScale(string parameters)
     {
-        bool value = bool.Parse(parameters);
-        MyISARUnity.fingerIsCanScale = value;
+        MyISARUnity.fingerIsCanScale = bool.Parse(parameters);
     }
     public void ARThemeIsSupportRotate(string parameters)
     {
-        bool value = bool.Parse(parameters);
-        MyISARUnity.fingerIsCanRotate = value;
+        MyISARUnity.fingerIsCanRotate = bool.Parse(parameters);
     }
 
     //重置主题位置
@@ -273,9 +270,7 @@ public class ISARDerivedManager : ISARManager
             parameters = "false";
         }
         
-        bool value = bool.Parse(parameters);
-        ISARDerivedBehaviour derivedManager = (ISARDerivedBehaviour)ISARDerivedBehaviour.Instance;
-        derivedManager.isSupportFreeMode = value;
+        ISARDerivedBehaviour.Instance.isSupportFreeMode = bool.Parse(parameters);
     }
 
      #region 主题快照保存查看
@@ -290,8 +285,7 @@ public class ISARDerivedManager : ISARManager
     //搜索模式，主题是否支持跟踪状态隐藏显示
     public void ARThemeIsSupportShowAndHideWithTrackStatusSearch(string parameters)
     {
-        bool value = bool.Parse(parameters);
-        ISARThemeDerivedManager.isSupportShowAndHideWithTrackingStatus = value;
+        ISARThemeDerivedManager.isSupportShowAndHideWithTrackingStatus = bool.Parse(parameters);
 
         if(MyISARUnity.themeARModelFrom == ThemeARModel.AR_MODE_FROM_SEARCH)
         {
@@ -316,8 +310,7 @@ public class ISARDerivedManager : ISARManager
     //发现模式，主题是否支持跟踪状态隐藏显示
     public void ARThemeIsSupportShowAndHideWithTrackStatusDiscovery(string parameters)
     {
-        bool value = bool.Parse(parameters);
-        ISARThemeDerivedManager.isSupportShowAndHideWithTrackingStatus_FromDiscovery = value;
+        ISARThemeDerivedManager.isSupportShowAndHideWithTrackingStatus_FromDiscovery = bool.Parse(parameters);
 
         if (MyISARUnity.themeARModelFrom == ThemeARModel.AR_MODE_FROM_OTHER)
         {
@@ -342,20 +335,17 @@ public class ISARDerivedManager : ISARManager
 
     public void ARThemeIsSupportAnchorEvent(string parameters)
     {
-        bool value = bool.Parse(parameters);
-        RaycastAutoEvent.isSupportRaycastEvent = value;
+        RaycastAutoEvent.isSupportRaycastEvent = bool.Parse(parameters);
     }
 
     public void ARThemeIsSupportRemindArrowOutside(string parameters)
     {
-        bool value = bool.Parse(parameters);
-        MyISARUnity.isSupportRemindArrowOutsideCameraField = value;
+        MyISARUnity.isSupportRemindArrowOutsideCameraField = bool.Parse(parameters);
     }
 
     public void ARThemeIsNeedLongClickToControl(string parameters)
     {
-        bool value = bool.Parse(parameters);
-        MyISARUnity.bNeedLongClickControlTheme = value;
+        MyISARUnity.bNeedLongClickControlTheme = bool.Parse(parameters);
     }
 
     public void ARRequestAndInitCamera()
@@ -375,7 +365,6 @@ public class ISARDerivedManager : ISARManager
     //手指控制类型
     public void ARThemeFingerControlType(string parameters)
     {
-        int value = int.Parse(parameters);
-        MyISARUnity.iTypeFingerControl = value;
+        MyISARUnity.iTypeFingerControl = int.Parse(parameters);
     }
 }

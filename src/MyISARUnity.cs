@@ -913,8 +913,7 @@ public static class MyISARUnity
 						string key = keyList[j];
 						if (key.Equals(urlKey))
 						{
-							AndroidJavaObject obj = dic[urlKey];
-							return obj;
+							return dic[urlKey];
 						}
 						
 					}
@@ -966,7 +965,7 @@ public static class MyISARUnity
 					{
 						string key = keyList[j];
 						
-						AndroidJavaObject dic_object = dic[key] as AndroidJavaObject;
+						AndroidJavaObject dic_object = dic[key];
 						if ( dic_object != null ) {
 							dic_object.Call("DeinitMusic");
 						}

@@ -23,8 +23,7 @@ public abstract class ISARManager : MonoBehaviour {
     //------------------- initialize ISAR setting --------------------------
     public void InitISARData(string dataArray) {
         string[] dataNum = dataArray.Split('&');
-        int scrreen_scale = int.Parse(dataNum[0]);
-        MyISARUnity.screenScale = scrreen_scale;
+        MyISARUnity.screenScale = int.Parse(dataNum[0]);
         MyISARUnity.androidSystemVersion = int.Parse(dataNum[1]);
     }
 
@@ -33,8 +32,7 @@ public abstract class ISARManager : MonoBehaviour {
     }
 
     public void SetISARThemeStatus(string status) {
-        int st = int.Parse (status);
-        UnityToPlatform.U2PIASRThemeStatus((ARThemeStatus)st);
+        UnityToPlatform.U2PIASRThemeStatus((ARThemeStatus)int.Parse (status));
     }
 
     public void EnableDebuger(string enable) {
@@ -57,7 +55,7 @@ public abstract class ISARManager : MonoBehaviour {
         if (soundEffectList.Count > 0) {
             AudioSource player = gameObject.GetComponent<AudioSource>();
             if (player == null) {
-                player = gameObject.AddComponent<AudioSource>() as AudioSource;
+                player = gameObject.AddComponent<AudioSource>();
             }
             MyISARUnity.setAudioSource (player, soundEffectList);
         }
@@ -104,8 +102,7 @@ public abstract class ISARManager : MonoBehaviour {
     }
 
     void OnApplicationPause(bool pause) {
-        int bPause = pause ? 1 : 0;
-        UnityToPlatform.ActiveISARUnityPaused(bPause);
+        UnityToPlatform.ActiveISARUnityPaused(pause ? 1 : 0);
         if (pause) {
             ScreenRecordBehaviour srb = GameObject.FindObjectOfType<ScreenRecordBehaviour> ();
             if(srb)
@@ -246,7 +243,7 @@ public abstract class ISARManager : MonoBehaviour {
         LoadLoadingAnimationObject ();
         ISARDerivedBehaviour.Instance.StopAR();
         isSearchOther = true;
-        if (((ISARCameraImpl)ISARCamera.Instance).arCameraDirection == ISARCamera.CameraDirection.CAMERA_FRONT) {
+        if (ISARCamera.Instance.arCameraDirection == ISARCamera.CameraDirection.CAMERA_FRONT) {
             ISARDerivedBehaviour.Instance.SwitchCamera ();
         }
     }
