@@ -34,8 +34,7 @@ public class AlphaVideoPlayHelper
 
     public bool InitPlayer()
     {
-        bool initSucess = ISARVideoPlayerInit();
-        return initSucess;
+        return ISARVideoPlayerInit();
     }
 
     public bool DeinitPlayer()
@@ -126,9 +125,7 @@ public class AlphaVideoPlayHelper
 
     bool ISARVideoPlayerLoad(string videoPath,string alphaVideoPath,int loopType)
     {
-        bool loadSucess = GetJavaObject().Call<bool>("LoadAlphaVideoWithURL", videoPath, alphaVideoPath,loopType);
-
-        return loadSucess;
+        return GetJavaObject().Call<bool>("LoadAlphaVideoWithURL", videoPath, alphaVideoPath,loopType);
     }
 
     bool ISARVideoPlayerUnload()

@@ -8,12 +8,11 @@ class ISARRendererImpl : ISARRenderer
 
     public override CameraTextureInfo GetVideoTextureInfo()
     {
-        var Size = new ISARRenderer.CameraTextureInfo()
+        return new ISARRenderer.CameraTextureInfo()
         {
             imageSize = new ISARRenderer.Vec2I(640, 480),
             textureSize = new ISARRenderer.Vec2I(1024, 512)
         };
-        return Size;
     }
 
     public override bool SetCameraBackgroundTexture(Texture2D Texture, int nativeTextureID)

@@ -34,7 +34,7 @@ public class ISARVideoPlayer : MonoBehaviour {
 	
 	// Texture for video
 	private Texture2D mVideoTexture = null;
-	private MoviePlayHelper.MediaPlayType mMediaType = 0;
+	private MoviePlayHelper.MediaPlayType mMediaType = MoviePlayHelper.MediaPlayType.ON_TEXTURE;
 	public MoviePlayHelper.MediaPlayType MediaType
 	{
 		set{mMediaType = value;}
@@ -78,13 +78,13 @@ public class ISARVideoPlayer : MonoBehaviour {
 	/// </summary>
 	public void LoadPlayIcon ()
 	{
-		mIconObject = Instantiate (Resources.Load ("VideoIcon") as GameObject) as GameObject;
+		mIconObject = Instantiate (Resources.Load ("VideoIcon") as GameObject);
 		mIconObject.transform.parent = this.transform.parent;
 		mIconObject.transform.localPosition = new Vector3 (0.0f, 0.1f, 0.0f);
 		mIconObject.transform.localScale *= MyISARUnity.fScaleLoadingAndReset;
 	    mIconObject.GetComponent<Renderer> ().enabled = false;
 		if (mIconObject.GetComponent<MouseClick> () == null) {
-			MouseClick mouse = mIconObject.AddComponent<MouseClick> ();
+			mIconObject.AddComponent<MouseClick> ();
 		}
 
 	}
@@ -102,7 +102,7 @@ public class ISARVideoPlayer : MonoBehaviour {
 
 		yield return www;
 		if (www.error == null) {					
-			mDefalutImgObject = Instantiate (Resources.Load ("ImageWidget") as GameObject) as GameObject;
+			mDefalutImgObject = Instantiate (Resources.Load ("ImageWidget") as GameObject);
 			mDefalutImgObject.transform.parent = this.transform;
 			mDefalutImgObject.transform.localPosition = new Vector3(0.0f, -0.1f, 0.0f);
 			mDefalutImgObject.transform.localEulerAngles = new Vector3(0,0,0);
@@ -127,7 +127,7 @@ public class ISARVideoPlayer : MonoBehaviour {
 	private void AsyncLoadTextureFinished(FastTexture2D t) {
 		if (t.isLoaded) {	
 			UtilDebug.Log("AsyncLoadTextureFinished ");
-			mDefalutImgObject = Instantiate (Resources.Load ("ImageWidget") as GameObject) as GameObject;
+			mDefalutImgObject = Instantiate (Resources.Load ("ImageWidget") as GameObject);
 			mDefalutImgObject.transform.parent = this.transform;
 			mDefalutImgObject.transform.localPosition = new Vector3(0.0f, -0.1f, 0.0f);
 			mDefalutImgObject.transform.localEulerAngles = new Vector3(0,0,0);
@@ -217,7 +217,7 @@ public class ISARVideoPlayer : MonoBehaviour {
 				{
 					HandleStateChange (state);
 				}
-                                else if((int)state < 5)                                 
+                                else if(state < MoviePlayHelper.MediaPlayState.STOPPED)                                 
 				{
 					HandleStateChange (state);
 					mCurrentState = state;
