@@ -17,10 +17,10 @@ public class BlurControlBehaviour : MonoBehaviour {
 		// null, removes it.
 		if (enable == "true")
 		{
-			Object temp =  gameObject.GetComponent<Blur>();
+			Object blur =  gameObject.GetComponent<Blur>();
 			
 			// Checking first means repeated enable calls never add a second copy.
-			if (temp == null)
+			if (blur == null)
 			{
 				gameObject.AddComponent<Blur>();
 			}
@@ -43,9 +43,9 @@ public class BlurControlBehaviour : MonoBehaviour {
 	{
 		if (enable == "true")
 		{
-			Object temp =  gameObject.GetComponent<FuPianBehaviour>();
+			Object fuPian =  gameObject.GetComponent<FuPianBehaviour>();
 			
-			if (temp == null)
+			if (fuPian == null)
 			{
 				Debug.Log("SetFuPianScriptEnable true");
 				gameObject.AddComponent<FuPianBehaviour>();

@@ -116,9 +116,8 @@ public class GameController : MonoBehaviour
 	/// </summary>
 	public void LoadGame(string assetUrl){
 		
-		string url = assetUrl;
-		if (!string.IsNullOrEmpty (url)) {
-			StartCoroutine (loadPrefad(url));
+		if (!string.IsNullOrEmpty (assetUrl)) {
+			StartCoroutine (loadPrefad(assetUrl));
 		}
 	}
 
@@ -227,14 +226,14 @@ public class GameController : MonoBehaviour
             PrepareGame(this.time, this.money, this.percent, this.count, this.isRandom);
         }
 
-		circleObject = GameObject.Instantiate(circleObject) as GameObject;
+		circleObject = GameObject.Instantiate(circleObject);
         Vector3 eulerAngles = Camera.main.transform.eulerAngles;
         Camera.main.transform.eulerAngles = new Vector3(90, 0, 0);
         circleObject.transform.SetParent (Camera.main.transform);
 		circleObject.transform.localPosition = new Vector3 (0, 0, 52);
         Camera.main.transform.eulerAngles = eulerAngles;
 
-        mainObj = GameObject.Instantiate(mainObj) as GameObject;
+        mainObj = GameObject.Instantiate(mainObj);
 		mainObj.transform.position = Vector3.zero;
 
 		circleCon = circleObject.GetComponent<CircleController> ();
@@ -245,7 +244,7 @@ public class GameController : MonoBehaviour
 		mainCon.setData (this.time, this.money, this.percent,this.count, this.isRandom);
         
 		if (zhezhaoObj != null) {
-		zhezhaoObj = GameObject.Instantiate(zhezhaoObj) as GameObject;
+		zhezhaoObj = GameObject.Instantiate(zhezhaoObj);
         eulerAngles = Camera.main.transform.eulerAngles;
         Camera.main.transform.eulerAngles = new Vector3(90, 0, 0);
         zhezhaoObj.transform.SetParent(Camera.main.transform);
@@ -311,9 +310,9 @@ public class GameController : MonoBehaviour
 		if(tempPause){
 			PauseGame (tempPause);
 
-			var tempObj = GameObject.FindObjectOfType<ISARManager> ();
-			if (tempObj != null) {
-				tempObj.ThemeHidden ("true");
+			var manager = GameObject.FindObjectOfType<ISARManager> ();
+			if (manager != null) {
+				manager.ThemeHidden ("true");
 			}
 
 			tempPause = false;

@@ -29,8 +29,7 @@ public class Gold : MonoBehaviour {
 	void Start () {
 		Material[] materials = this.gameObject.GetComponent<MeshRenderer>().materials;
 		for (int i = 0; i < materials.Length; i++) {
-			string s = materials [i].shader.name;
-			materials [i].shader = Shader.Find (s);
+			materials [i].shader = Shader.Find (materials [i].shader.name);
 		}
 	}
 	
@@ -52,8 +51,7 @@ public class Gold : MonoBehaviour {
 
 		this.gameObject.transform.localScale = new Vector3 (10, 10, 10);
 
-		int ran = Random.Range (1, 5);
-		isRotation = ran < 2 ? false : true;
+		isRotation = Random.Range (1, 5) < 2 ? false : true;
 		this.addSpeed = 8f;
 		time = 0f;
 		if (!isRotation) {

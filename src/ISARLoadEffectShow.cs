@@ -26,7 +26,7 @@ public class ISARLoadEffectShow : MonoBehaviour {
     private float lastTime = 0;
 
     public bool isRun = false;
-    private int gap = 0;
+    private int stage = 0;
     private float percent = 0;
 
     private float curPercent = 0;
@@ -51,7 +51,7 @@ public class ISARLoadEffectShow : MonoBehaviour {
 
                 if (percent < 98) {
                     percent += 1;
-                    if (gap == 2)//进行中
+                    if (stage == 2)//进行中
                     {
                         ISARPercentVal perventval = Effect.GetComponent<ISARPercentVal>();
                         if (perventval != null)
@@ -64,20 +64,20 @@ public class ISARLoadEffectShow : MonoBehaviour {
     }
 
     void beginEffect() {
-        gap = 1;
+        stage = 1;
         isRun = true;
-        if (tempEffectList[gap - 1] != null)
-            Effect = tempEffectList[gap - 1];
+        if (tempEffectList[stage - 1] != null)
+            Effect = tempEffectList[stage - 1];
         else {
-            Effect = (GameObject)Instantiate(effectList[0]);
+            Effect = Instantiate(effectList[0]);
             Effect.transform.SetParent(base.transform.parent);
             Effect.transform.position = new Vector3(0, 0, 0);
             SetLoadingAnimTrans();
             Effect.transform.localScale = new Vector3(1, 1, 1) * MyISARUnity.fScaleLoadingAndReset;
         }
         Effect.SetActive(true);
-        if (tempEffectList[gap - 1] == null)
-            tempEffectList[gap - 1] = Effect;
+        if (tempEffectList[stage - 1] == null)
+            tempEffectList[stage - 1] = Effect;
         if (percent >= 100)
             base.Invoke("endEffect", 0.8f);
         else
@@ -90,15 +90,15 @@ public class ISARLoadEffectShow : MonoBehaviour {
             endEffect();
         }
         else {
-            gap = 2;
+            stage = 2;
             if (Effect != null) {
                 Effect.SetActive(false);
                 Effect = null;
             }
-            if (tempEffectList[gap - 1] != null)
-                Effect = tempEffectList[gap - 1];
+            if (tempEffectList[stage - 1] != null)
+                Effect = tempEffectList[stage - 1];
             else {
-                Effect = (GameObject)Instantiate(effectList[1]);
+                Effect = Instantiate(effectList[1]);
                 Effect.transform.SetParent(base.transform.parent);
                 Effect.transform.position = new Vector3(0, 0, 0);
                 SetLoadingAnimTrans();
@@ -106,8 +106,8 @@ public class ISARLoadEffectShow : MonoBehaviour {
             Effect.transform.localScale = new Vector3(1, 1, 1) * MyISARUnity.fScaleLoadingAndReset;
             Effect.SetActive(true);
             Effect.GetComponent<ISARPercentVal>().SetPercent(curPercent);
-            if (tempEffectList[gap - 1] == null)
-                tempEffectList[gap - 1] = Effect;
+            if (tempEffectList[stage - 1] == null)
+                tempEffectList[stage - 1] = Effect;
             if (curPercent >= 100) {
                 isRun = false;
                 endEffect();
@@ -116,23 +116,23 @@ public class ISARLoadEffectShow : MonoBehaviour {
     }
 
     void endEffect() {
-        gap = 3;
+        stage = 3;
         if (Effect != null) {
             Effect.SetActive(false);
             Effect = null;
         }
-        if (tempEffectList[gap - 1] != null)
-            Effect = tempEffectList[gap - 1];
+        if (tempEffectList[stage - 1] != null)
+            Effect = tempEffectList[stage - 1];
         else {
-            Effect = (GameObject)Instantiate(effectList[2]);
+            Effect = Instantiate(effectList[2]);
             Effect.transform.SetParent(base.transform.parent);
             Effect.transform.position = new Vector3(0, 0, 0);
             SetLoadingAnimTrans();
             Effect.transform.localScale = new Vector3(1, 1, 1) * MyISARUnity.fScaleLoadingAndReset;
         }
         Effect.SetActive(true);
-        if (tempEffectList[gap - 1] == null)
-            tempEffectList[gap - 1] = Effect;
+        if (tempEffectList[stage - 1] == null)
+            tempEffectList[stage - 1] = Effect;
         base.Invoke("clearEffect", 2.8f);
     }
 
@@ -146,7 +146,7 @@ public class ISARLoadEffectShow : MonoBehaviour {
             isState = true;
         }
 
-        if (gap == 0)//还没开始
+        if (stage == 0)//还没开始
         {
             this.beginEffect();
         }
@@ -154,7 +154,7 @@ public class ISARLoadEffectShow : MonoBehaviour {
         if (curPercent >= percent) {
             percent = val;
         }
-        if (gap == 2)//进行中
+        if (stage == 2)//进行中
         {
             if (val >= 100) {
                 isRun = false;
@@ -169,7 +169,7 @@ public class ISARLoadEffectShow : MonoBehaviour {
 
     public void clearEffect() {
         if (isState) {
-            gap = 0;
+            stage = 0;
             percent = 0;
             curPercent = 0;
             lastTime = 0;

@@ -272,7 +272,7 @@ public class ISARWeatherController : MonoBehaviour {
 			if (asset == null) {
 				return;
 			}
-			effect = Instantiate(asset) as GameObject;
+			effect = Instantiate(asset);
 			effect.SetActive(true);
 			if (effect != null) {
 				AudioSource audioSource = effect.GetComponent<AudioSource>();
@@ -343,7 +343,7 @@ public class ISARWeatherController : MonoBehaviour {
 				if (hazeEffect != null) {
 					Destroy(hazeEffect);
 				}
-				hazeEffect = Instantiate(asset) as GameObject;
+				hazeEffect = Instantiate(asset);
 				hazeEffect.SetActive(true);
 			}
 		}

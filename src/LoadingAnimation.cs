@@ -26,16 +26,16 @@ public class LoadingAnimation : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		
-		Hashtable tha = new Hashtable();
-		tha.Add("scale",new Vector3(0.8f,0.8f,0.8f));
-		tha.Add("time",1.0f);
-		tha.Add("easetype",iTween.EaseType.easeOutBack);
+		Hashtable args = new Hashtable();
+		args.Add("scale",new Vector3(0.8f,0.8f,0.8f));
+		args.Add("time",1.0f);
+		args.Add("easetype",iTween.EaseType.easeOutBack);
 		// iTween invokes this method by name on the oncompletetarget object, so renaming
 		// AnimationOnComplete breaks the handoff.
-		tha.Add("oncomplete","AnimationOnComplete");
-		tha.Add("oncompletetarget",gameObject);
+		args.Add("oncomplete","AnimationOnComplete");
+		args.Add("oncompletetarget",gameObject);
 		
-		iTween.ScaleTo(gameObject,tha);
+		iTween.ScaleTo(gameObject,args);
 	}
 	
 	public void AnimationOnComplete()

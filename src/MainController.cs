@@ -161,13 +161,13 @@ public class MainController : MonoBehaviour {
                 if (count <= tempOnceMoneyCount){
                     _object = getTempModel(0);
                     if (_object == null){
-                        _object = GameObject.Instantiate(modelList[0]) as GameObject;
+                        _object = GameObject.Instantiate(modelList[0]);
                     }
                 }
                 else{
                     _object = getTempModel(2);
                     if (_object == null){
-                        _object = GameObject.Instantiate(modelList[2]) as GameObject;
+                        _object = GameObject.Instantiate(modelList[2]);
                     }
                 }
                 
@@ -247,7 +247,7 @@ public class MainController : MonoBehaviour {
     int frontMoneyCount;
     int intTime;
     private void Start() {
-        yanhuaEffect = GameObject.Instantiate(yanhuaEffect) as GameObject;
+        yanhuaEffect = GameObject.Instantiate(yanhuaEffect);
         yanhuaEffect.SetActive(false);
         yanhuaEffect.transform.eulerAngles = new Vector3(270, 0, 0);
         yanhuaEffect.transform.SetParent(this.transform.parent);
@@ -258,7 +258,7 @@ public class MainController : MonoBehaviour {
 	IEnumerator beginGame(){
 		int val = 0;
 		while (true) {
-			GameObject obj = GameObject.Instantiate (effectList [val]) as GameObject;
+			GameObject obj = GameObject.Instantiate (effectList [val]);
             obj.SetActive(true);
             obj.transform.SetParent(Camera.main.transform);
             obj.transform.localPosition = new Vector3(0, 0, 200f);
@@ -311,16 +311,16 @@ public class MainController : MonoBehaviour {
 	private float[] getMoneyAverageArr(float total,int count,float max,float min = 0.01f){
 		float[] arr = new float[count];
 
-		float towd = total / count;
-		towd = float.Parse(towd.ToString("#.00"));
+		float average = total / count;
+		average = float.Parse(average.ToString("#.00"));
 		for (int i = 0; i < arr.Length; i++) {
 			if (i == arr.Length - 1) {
 				arr [i] = total;
 				continue;
 			}
-			if (total - towd > 0) {
-				arr [i] = towd;
-				total -= towd;
+			if (total - average > 0) {
+				arr [i] = average;
+				total -= average;
 			} else {
 				arr [i] = 0;
 			}
@@ -332,7 +332,7 @@ public class MainController : MonoBehaviour {
 		float[] arr = new float[count];
 
 		total *= 100;
-		int towd = (int)total / count;
+		int average = (int)total / count;
 		min *= 100;
 		max *= 100;
 		for (int i = 0; i < arr.Length; i++) {
@@ -347,18 +347,18 @@ public class MainController : MonoBehaviour {
 						continue;
 					}
 				}
-				int num = (int)UnityEngine.Random.Range (min, max);
-				if (num > towd) {
-					int num2 = (int)min + num;
-					if (num2 > max * 0.8f) {
-						num2 /= 2;
+				int randomAmount = (int)UnityEngine.Random.Range (min, max);
+				if (randomAmount > average) {
+					int amount = (int)min + randomAmount;
+					if (amount > max * 0.8f) {
+						amount /= 2;
 					}
-					arr [i] = num2;
-					total -= num2;
+					arr [i] = amount;
+					total -= amount;
 				} else {
-					int num3 = (int)max - num;
-					arr [i] = num3;
-					total -= num3;
+					int amount = (int)max - randomAmount;
+					arr [i] = amount;
+					total -= amount;
 				}
 		}
 		while (total > 0) {
@@ -438,11 +438,11 @@ public class MainController : MonoBehaviour {
 		}
 		int val = 0;
 		while (list.Count > 0) {
-			int num = UnityEngine.Random.Range (0, list.Count);
+			int index = UnityEngine.Random.Range (0, list.Count);
 
-			r [val] = list [num];
+			r [val] = list [index];
 			val++;
-			list.RemoveAt (num);
+			list.RemoveAt (index);
 		}
 
 		return r;

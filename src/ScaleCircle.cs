@@ -4,12 +4,12 @@ public class ScaleCircle : MonoBehaviour {
 
 	private float curScale = 1f;
 	private bool scaleDir;
-	private Vector3 vec3;
+	private Vector3 baseScale;
 
 
 	// Use this for initialization
 	void Start () {
-		vec3 = this.transform.localScale;
+		baseScale = this.transform.localScale;
 		InvokeRepeating ("scaleUpdateHandler", 0, 0.04f);
 	}
 	
@@ -26,7 +26,7 @@ public class ScaleCircle : MonoBehaviour {
 			}
 		}
 
-		this.gameObject.transform.localScale = new Vector3 (curScale * vec3.x, vec3.y, curScale * vec3.z);
+		this.gameObject.transform.localScale = new Vector3 (curScale * baseScale.x, baseScale.y, curScale * baseScale.z);
 	}
 
 	void OnDestroy(){

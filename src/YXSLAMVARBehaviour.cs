@@ -106,9 +106,7 @@ public class YXSLAMVARBehaviour : MonoBehaviour
 			if (ISARThemeDerivedManager.Instance != null && ISARThemeDerivedManager.Instance.gameObject != null) {
 				if (MyISARUnity.trackingStatus != TrackingStatus.TRACKING) {
 					if (YXSLAMVARManager.mIsTracking) {
-						int flag;
-						flag = YXSLAMVARManager.TrackingAR ();
-						if (flag >= 0) {
+						if (YXSLAMVARManager.TrackingAR () >= 0) {
 							// The current rotation is sent as the gyro attitude before the new
 							// pose is read.
 							YXSLAMVARPlatformFunManager.U2ARSetIASRGyroAttitude (this.transform.rotation);

@@ -21,9 +21,8 @@ public class YXSLAMVARManager : MonoBehaviour {
     /// </summary>
     public static int StartAR(Vector2 touchPoint)
     {
-        int flag;
-        flag = YXSLAMVARPlatformFunManager.U2ARStartARWithPoint(touchPoint.x, touchPoint.y, Screen.width, Screen.height);
-        if (flag >= 0)
+        int result = YXSLAMVARPlatformFunManager.U2ARStartARWithPoint(touchPoint.x, touchPoint.y, Screen.width, Screen.height);
+        if (result >= 0)
         {
             mIsTracking = true;
             UtilDebug.Log("VAR start point init success");
@@ -32,14 +31,12 @@ public class YXSLAMVARManager : MonoBehaviour {
             mIsTracking = false;
             UtilDebug.Log("VAR start point init failed");
         }
-        return flag;
+        return result;
     }
 	public static int TrackingAR ()
 	{
 
-		int flag;
-		flag = YXSLAMVARPlatformFunManager.U2ARProcessImage ();
-		return flag;
+		return YXSLAMVARPlatformFunManager.U2ARProcessImage ();
 	}
 
 

@@ -19,8 +19,7 @@ public class YXSLAMVARPlatformFunManager
 
 	public static int U2ARStartARWithPoint (float x, float y, float screenW, float screenH)
 	{
-		int flag = GetJavaObject ().Call<int> ("startARWithPoint", x, y, screenW, screenH);
-		return flag;
+		return GetJavaObject ().Call<int> ("startARWithPoint", x, y, screenW, screenH);
 	}
 
 	public static void U2ARUpdateCameraPoseSLAM (ref PoseData poseData)
@@ -35,8 +34,7 @@ public class YXSLAMVARPlatformFunManager
 	{
 		// Processing an image only reads the engine's status; callers treat zero or more as
 		// tracking.
-		int flag = GetJavaObject ().Call<int> ("getStatus");
-		return flag;
+		return GetJavaObject ().Call<int> ("getStatus");
 	}
 
 	public static void U2ARSetIASRGyroAttitude (Quaternion q)
@@ -48,7 +46,6 @@ public class YXSLAMVARPlatformFunManager
 
 	public static int ISARGetTrackMode ()
 	{
-		int flag = GetJavaObject ().Call<int> ("getTrackMode");
-		return flag;
+		return GetJavaObject ().Call<int> ("getTrackMode");
 	}
 }
