@@ -303,10 +303,8 @@ public class GameController : MonoBehaviour
 	private void _beginGameHandler(object obj = null){
 		if (zhezhaoObj != null) {
 			zhezhaoObj.SetActive (true);
-			RedPacketPlugin.RedPacketStarted ();
-		} else {
-			RedPacketPlugin.RedPacketStarted ();
 		}
+		RedPacketPlugin.RedPacketStarted ();
 		if(tempPause){
 			PauseGame (tempPause);
 
